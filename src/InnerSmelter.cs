@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class InnerSmelter : MonoBehaviour
+{
+    public Smelter smelter;
+
+    void OnTriggerEnter(Collider other)
+    {
+        smelter.InnerColliderCollision(other.transform.root.gameObject);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class SubInteractable : MonoBehaviour
+{
+    public int interactId = 1;
+}

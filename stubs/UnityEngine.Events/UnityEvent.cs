@@ -1,0 +1,111 @@
+// Stand-in for the Unity engine's events (UnityEngine.Events): runtime listeners plus persistent calls (a target
+// object, a method name and an optional argument, as a scene or prefab stores them) that Invoke calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        internal sealed class PersistentCall
+        {
+            public Object target;
+            public string method;
+            public object argument;
+            public bool hasArgument;
+        }
+        internal List<PersistentCall> calls = new List<PersistentCall>();
+
+        // A persistent call as stored in a scene or prefab; without an argument it receives the event's arguments.
+        public void AddPersistentCall(Object target, string methodName) =>
+            calls.Add(new PersistentCall { target = target, method = methodName });
+        public void AddPersistentCall(Object target, string methodName, object argument) =>
+            calls.Add(new PersistentCall { target = target, method = methodName, argument = argument, hasArgument = true });
+        public int GetPersistentEventCount() => calls.Count;
+        public Object GetPersistentTarget(int index) => calls[index].target;
+        public string GetPersistentMethodName(int index) => calls[index].method;
+
+        internal void CopyCallsFrom(UnityEventBase other, Dictionary<object, object> map)
+        {
+            calls = other.calls.Select(c => new PersistentCall
+            {
+                target = c.target != null && map.TryGetValue(c.target, out object t) ? (Object)t : c.target,
+                method = c.method, argument = c.argument, hasArgument = c.hasArgument,
+            }).ToList();
+        }
+
+        protected void InvokePersistent(object[] eventArgs)
+        {
+            foreach (PersistentCall c in calls.ToList())
+            {
+                if (c.target == null) continue;
+                object[] args = c.hasArgument ? new[] { c.argument } : eventArgs;
+                var m = c.target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
+                    .FirstOrDefault(x => x.Name == c.method && x.GetParameters().Length == args.Length)
+                    ?? c.target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
+                    .FirstOrDefault(x => x.Name == c.method && x.GetParameters().Length == 0);
+                if (m == null) { Debug.LogError($"Persistent call {c.method} not found on {c.target}"); continue; }
+                var ps = m.GetParameters();
+                object[] callArgs = ps.Length == 0 ? null : ps.Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+                try { m.Invoke(c.target, callArgs); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            }
+        }
+
+        static object Convert(object v, Type t)
+        {
+            if (v == null || t.IsInstanceOfType(v)) return v;
+            if (t.IsEnum) return v is string s ? Enum.Parse(t, s) : Enum.ToObject(t, v);
+            return System.Convert.ChangeType(v, t);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        event UnityAction listeners;
+        public void AddListener(UnityAction call) => listeners += call;
+        public void RemoveListener(UnityAction call) => listeners -= call;
+        public void RemoveAllListeners() => listeners = null;
+        public void Invoke()
+        {
+            InvokePersistent(new object[0]);
+            listeners?.Invoke();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        event UnityAction<T0> listeners;
+        public void AddListener(UnityAction<T0> call) => listeners += call;
+        public void RemoveListener(UnityAction<T0> call) => listeners -= call;
+        public void RemoveAllListeners() => listeners = null;
+        public void Invoke(T0 arg0)
+        {
+            InvokePersistent(new object[] { arg0 });
+            listeners?.Invoke(arg0);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        event UnityAction<T0, T1> listeners;
+        public void AddListener(UnityAction<T0, T1> call) => listeners += call;
+        public void RemoveListener(UnityAction<T0, T1> call) => listeners -= call;
+        public void RemoveAllListeners() => listeners = null;
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            InvokePersistent(new object[] { arg0, arg1 });
+            listeners?.Invoke(arg0, arg1);
+        }
+    }
+}

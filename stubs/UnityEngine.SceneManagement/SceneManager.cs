@@ -1,0 +1,83 @@
+// Stand-in for the Unity engine's scene manager: the host registers, per scene name, what to create; loading a
+// scene (at the start of the next frame) destroys every object not marked DontDestroyOnLoad, builds the new one,
+// wakes its objects and raises sceneLoaded.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene : IEquatable<Scene>
+    {
+        readonly string sceneName;
+        internal Scene(string name) { sceneName = name; }
+        public string name => sceneName ?? "";
+        public int buildIndex => SceneManager.BuildIndex(name);
+        public bool IsValid() => sceneName != null;
+        public bool isLoaded => IsValid();
+        public bool Equals(Scene o) => name == o.name;
+        public override bool Equals(object o) => o is Scene s && Equals(s);
+        public override int GetHashCode() => name.GetHashCode();
+        public static bool operator ==(Scene a, Scene b) => a.Equals(b);
+        public static bool operator !=(Scene a, Scene b) => !a.Equals(b);
+    }
+
+    public static class SceneManager
+    {
+        static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
+        static readonly List<string> order = new List<string>();
+        static Scene active;
+        static (string name, AsyncOperation op)? pending;
+
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static int sceneCount => 1;
+        public static int sceneCountInBuildSettings => order.Count;
+
+        internal static void Register(string name, Action build)
+        {
+            builders[name] = build;
+            if (!order.Contains(name)) order.Add(name);
+        }
+        internal static int BuildIndex(string name) => order.IndexOf(name);
+        internal static void Reset() { active = default; pending = null; sceneLoaded = null; }
+
+        public static Scene GetActiveScene() => active;
+        public static Scene GetSceneByName(string name) => active.name == name ? active : default;
+
+        public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName);
+        public static void LoadScene(int sceneBuildIndex) => LoadSceneAsync(order[sceneBuildIndex]);
+        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            if (!builders.ContainsKey(sceneName))
+            {
+                Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings");
+                return null;
+            }
+            var op = new AsyncOperation();
+            pending = (sceneName, op);
+            return op;
+        }
+
+        internal static void ProcessPendingLoad()
+        {
+            if (pending == null) return;
+            var (name, op) = pending.Value;
+            pending = null;
+            foreach (GameObject root in Engine.Roots().ToList())
+                if (!root.persistent) Engine.DestroyNow(root);
+            active = new Scene(name);
+            Time.LevelLoaded();
+            Engine.BeginDefer();
+            try { builders[name](); }
+            finally { Engine.EndDefer(); }
+            Debug.Log($"Scene loaded: {name}");
+            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+            op.Complete();
+        }
+    }
+}

@@ -29,7 +29,7 @@ public class ItemCrafting : NetworkBehaviour
                     MeshRenderer[] meshRenderers = previewItem.GetComponent<Item>().GetComponentsInChildren<MeshRenderer>();
                     foreach (MeshRenderer mr in meshRenderers)
                     {
-                        foreach (Material mat in mr.materials)
+                        foreach (UnityEngine.Material mat in mr.materials)
                         {
                             if (mat.shader.name == "Shader Graphs/PreviewItemShader")
                             {
@@ -393,7 +393,7 @@ public class ItemCrafting : NetworkBehaviour
                 MeshRenderer[] meshRenderers = currentCopy.transform.Find("Model").GetComponentsInChildren<MeshRenderer>();
                 foreach (MeshRenderer mr in meshRenderers)
                 {
-                    foreach (Material mat in mr.materials)
+                    foreach (UnityEngine.Material mat in mr.materials)
                     {
                         if (mat.shader.name == "Shader Graphs/ItemShader")
                         {

@@ -38,7 +38,7 @@ public class NetworkCommands : NetworkBehaviour
         PopupNotification.instance.ShowPopup(text, time);
     }
     [TargetRpc]
-    public void ShowWarningText(NetworkConnection conn, string text, float time)
+    public void ShowWarningText(NetworkConnection conn, string text, float time = 1)
     {
         WarningText.instance.ShowText(text, time);
     }

@@ -376,6 +376,7 @@ public class RoomPlayer : NetworkBehaviour
     }
 
     [SyncVar] public bool InGame;
+    public bool NetworkInGame { get => InGame; set => InGame = value; }
     [HideInInspector] public bool MarkedForInitialization;
 
     #region Client Monitoring
@@ -410,6 +411,7 @@ public class RoomPlayer : NetworkBehaviour
 
     #region LoadIn
     [HideInInspector] [SyncVar] public bool LoadedIn;
+    public bool NetworkLoadedIn { get => LoadedIn; set => LoadedIn = value; }
 
     public void InvokeLoadedIn()
     {

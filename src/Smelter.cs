@@ -27,8 +27,8 @@ public class Smelter : RefiningStation
 
     public GameObject OreOneMesh;
     public GameObject OreTwoMesh;
-    public Material OreOneMeshMaterial;
-    public Material OreTwoMeshMaterial;
+    public UnityEngine.Material OreOneMeshMaterial;
+    public UnityEngine.Material OreTwoMeshMaterial;
 
     public bool initiateCrafting;
     public bool setOreOne;
@@ -64,7 +64,7 @@ public class Smelter : RefiningStation
         Ore o = item.GetComponent<Ore>();
         if (o == null) return;
 
-        Material m = o.GetComponentInChildren<Renderer>().material;
+        UnityEngine.Material m = o.GetComponentInChildren<Renderer>().material;
         RawMaterialType r = o.materialType;
         Debug.Log(r);
 
@@ -109,7 +109,7 @@ public class Smelter : RefiningStation
             Ore o = Argument.GetComponent<Ore>();
             if (o == null) return null;
 
-            Material m = o.GetComponentInChildren<Renderer>().material;
+            UnityEngine.Material m = o.GetComponentInChildren<Renderer>().material;
             RawMaterialType r = o.materialType;
 
             Debug.Log(r);

@@ -146,9 +146,9 @@ public class TanningRack : RefiningStation
 
 	public GameObject VFX;
 
-	public Material rawDeerSkin;
+	public UnityEngine.Material rawDeerSkin;
 
-	public Material deerSkin;
+	public UnityEngine.Material deerSkin;
 
 	public CraftingState craftingState;
 

@@ -48,7 +48,7 @@ public class WarningText : MonoBehaviour
         Text.text = "";
     }
 
-    public void ShowText(string text, float time)
+    public void ShowText(string text, float time = 1)
     {
         Text.text = text;
         this.totalTime = time;

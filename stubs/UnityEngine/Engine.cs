@@ -30,6 +30,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
             foreach (GameObject go in objects.ToList()) go.destroyed = true;
             foreach (GameObject go in objects) foreach (Component c in go.components) c.destroyed = true;
             objects.Clear();

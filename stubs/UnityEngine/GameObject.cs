@@ -87,6 +87,8 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy || isAsset)
                 .SelectMany(t => t.gameObject.Live.OfType<T>()).ToArray();
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
+            GetComponentsInChildren<Component>(includeInactive).Where(type.IsInstanceOfType).ToArray();
         public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): vectors, rotations, colours and the maths helpers the scripts use.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -95,6 +96,7 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public static Vector4 zero => new Vector4(0, 0, 0, 0);
         public bool Equals(Vector4 o) => x == o.x && y == o.y && z == o.z && w == o.w;
         public override bool Equals(object o) => o is Vector4 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
@@ -360,6 +362,11 @@ namespace UnityEngine
             Vector3 lo = Vector3.Min(min, b.min), hi = Vector3.Max(max, b.max);
             center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
         }
+        public void Encapsulate(Vector3 p)
+        {
+            Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p);
+            center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
+        }
         public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
     }
 
@@ -382,6 +389,7 @@ namespace UnityEngine
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
+        public static float Max(params float[] values) => values.Length == 0 ? 0 : values.Max();
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Sqrt(float v) => (float)Math.Sqrt(v);
         public static float Pow(float a, float p) => (float)Math.Pow(a, p);

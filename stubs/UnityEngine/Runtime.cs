@@ -18,6 +18,7 @@ namespace UnityEngine
         // Empties the world and the clocks; runs the [RuntimeInitializeOnLoadMethod] methods once per process.
         public static void Reset()
         {
+            Mirror.NetworkManager.ResetStatics();
             Engine.Reset();
             SceneManagement.SceneManager.Reset();
             Time.Reset();

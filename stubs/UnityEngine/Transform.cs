@@ -95,6 +95,7 @@ namespace UnityEngine
             rotation = q * rotation;
         }
         public void LookAt(Transform target) { if (target != null) LookAt(target.position); }
+        public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {

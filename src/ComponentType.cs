@@ -1,0 +1,11 @@
+public enum ComponentType
+{
+    Handle,
+    Extension,
+    HandGuard,
+    Sword,
+    Dagger,
+    Axe,
+    Hammer,
+    MaceHead
+}

@@ -1,0 +1,6 @@
+public enum CraftingState
+{
+    Ready,
+    Crafting,
+    Finished
+}

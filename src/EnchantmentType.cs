@@ -1,0 +1,6 @@
+public enum EnchantmentType
+{
+    None,
+    Fire,
+    Ice
+}

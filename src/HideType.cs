@@ -1,0 +1,5 @@
+// Member names are RawMaterialType names: ResourceBox parses one into the other by name.
+public enum HideType
+{
+    RawDeerLeather
+}

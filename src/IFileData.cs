@@ -1,0 +1,5 @@
+public interface IFileData
+{
+    void LoadData();
+    void SaveData();
+}

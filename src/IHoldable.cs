@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IHoldable
+{
+    GameObject Hold(GameObject caller);
+    GameObject Drop(GameObject caller);
+}

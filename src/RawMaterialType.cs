@@ -1,0 +1,7 @@
+public enum RawMaterialType
+{
+    None,
+    IronOre,
+    CopperOre,
+    RawDeerLeather
+}

@@ -1,0 +1,7 @@
+public enum RefinedMaterialType
+{
+    None,
+    Iron,
+    DeerLeather,
+    Scrap
+}

@@ -1,0 +1,5 @@
+public enum SmelterState
+{
+    Ready,
+    Smelting
+}

@@ -1,0 +1,6 @@
+public enum TransportType
+{
+    Local,
+    EOS,
+    Steam
+}

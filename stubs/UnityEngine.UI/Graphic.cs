@@ -1,0 +1,28 @@
+// Stand-in for Unity UI (UnityEngine.UI) graphics: Graphic, MaskableGraphic, Image and RawImage keep the colour,
+// sprite, fill and texture the scripts set. Nothing is drawn.
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : MonoBehaviour
+    {
+        [SerializeField] protected Color m_Color = Color.white;
+        public virtual Color color { get => m_Color; set => m_Color = value; }
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] float m_FillAmount = 1f;
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+        public Texture texture { get => m_Texture; set => m_Texture = value; }
+    }
+}

@@ -40,8 +40,12 @@ namespace UnityEngine
 
         internal RectTransform UseRectTransform()
         {
-            var rt = new RectTransform();
+            var rt = new RectTransform { localPosition = transform.localPosition, localRotation = transform.localRotation, localScale = transform.localScale };
             rt.Attach(this);
+            Transform parent = transform.parent;
+            if (parent != null) parent.children[parent.children.IndexOf(transform)] = rt;
+            rt.SetParentRaw(parent);
+            foreach (Transform child in transform.children.ToList()) { rt.children.Add(child); child.SetParentRaw(rt); }
             components[0] = rt;
             transform = rt;
             return rt;
@@ -63,6 +67,12 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type required in new[] { r.m_Type0, r.m_Type1 })
+                {
+                    if (required == typeof(RectTransform) && !(transform is RectTransform)) UseRectTransform();
+                    else if (required != null && required != typeof(RectTransform) && GetComponent(required) == null) AddComponent(required);
+                }
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);

@@ -20,7 +20,8 @@ namespace Example
             EngineHost.Reset();
             EngineHost.SetPhysics(Physics.Simulate);
             Scenes.Register();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
+            // A scene name as the argument plays that scene directly (a level auto-hosts), as in the editor.
+            UnityEngine.SceneManagement.SceneManager.LoadScene(args.Length == 1 ? args[0] : "Menu");
             Frame();
             if (args.Length >= 2 && args[0] == "join") Join(args[1]);
         }

@@ -1,6 +1,6 @@
 // The start: does the engine's part for the game's scripts. It registers the scenes, loads "Menu" and runs
 // frames, reading one command a line from standard input (see README.md). "join <address>" as arguments starts
-// a copy that joins a host at that address as a remote client.
+// a copy that joins a host at that address as a remote client; a scene name ("Level 1") plays that scene directly.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;

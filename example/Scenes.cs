@@ -1,5 +1,7 @@
-// The scenes: what each scene the scripts load holds, as prefabs from src/Resources, and the references
-// between them that a scene file would keep.
+// The scenes: what each scene the scripts load holds. A scene is the prefabs in Resources/Scenes/<name>/,
+// placed under their own names, plus the references between them that a scene file would keep.
+using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -7,18 +9,27 @@ namespace Example
 {
     public static class Scenes
     {
+        // Level 2 has no layout of its own here: it is played on Level 1's.
+        public static readonly string[] Names = { "Menu", "Lobby", "Level 1", "Level 2" };
+
         public static void Register()
         {
-            EngineHost.RegisterScene("Menu", () =>
-            {
-                EngineHost.Spawn("Scenes/Menu/SaveData");
-                EngineHost.Spawn("Scenes/Menu/Console Pro Remote Server");
-                GameObject manager = EngineHost.Spawn("Network Manager");
-                EngineHost.Spawn("Sound Profile Manager");
-                GameObject menu = EngineHost.Spawn("Scenes/Menu/Main Menu");
-                menu.transform.Find("Host Button").GetComponent<Button>().onClick
-                    .AddPersistentCall(manager.GetComponent<BelveliaMatchmaking>(), "HostLobby");
-            });
+            foreach (string name in Names) EngineHost.RegisterScene(name, () => Build(name));
+        }
+
+        // The prefabs in Resources/Scenes/Shared that each scene also holds.
+        static string[] Shared(string scene) => scene == "Menu"
+            ? new[] { "SaveData", "Network Manager", "Sound Profile Manager" }
+            : new[] { "SaveData", "Sound Profile Manager", "Main Camera", "Event System" };
+
+        static void Build(string scene)
+        {
+            foreach (string shared in Shared(scene)) EngineHost.Spawn(Resources.Load<GameObject>("Scenes/Shared/" + shared));
+            foreach (GameObject prefab in Resources.LoadAll<GameObject>("Scenes/" + (scene == "Level 2" ? "Level 1" : scene)))
+                EngineHost.Spawn(prefab);
+            if (scene == "Menu")
+                GameObject.Find("Main Menu/Host Button").GetComponent<Button>().onClick
+                    .AddPersistentCall(GameObject.Find("Network Manager").GetComponent<BelveliaMatchmaking>(), "HostLobby");
         }
     }
 }

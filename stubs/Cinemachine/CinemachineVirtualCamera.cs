@@ -1,5 +1,5 @@
-// Stand-in for Cinemachine: virtual cameras as data (lens field of view, composer offset). Nothing moves the Unity
-// camera from them here.
+// Stand-in for Cinemachine: virtual cameras as data (lens field of view, composer offset); the brain on the Unity
+// camera puts that camera where the live (active) virtual camera is, after the scripts' LateUpdate.
 using System;
 using UnityEngine;
 
@@ -18,6 +18,20 @@ namespace Cinemachine
 
         // The camera's pipeline stages are components on it or below it.
         public T GetCinemachineComponent<T>() where T : CinemachineComponentBase => GetComponentInChildren<T>(true);
+    }
+
+    public class CinemachineBrain : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            foreach (CinemachineVirtualCamera vcam in FindObjectsOfType<CinemachineVirtualCamera>())
+                if (vcam.isActiveAndEnabled)
+                {
+                    transform.SetPositionAndRotation(vcam.transform.position, vcam.transform.rotation);
+                    GetComponent<Camera>().fieldOfView = vcam.m_Lens.FieldOfView;
+                    return;
+                }
+        }
     }
 
     public abstract class CinemachineComponentBase : MonoBehaviour { }

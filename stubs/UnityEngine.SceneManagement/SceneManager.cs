@@ -70,6 +70,7 @@ namespace UnityEngine.SceneManagement
             pending = null;
             foreach (GameObject root in Engine.Roots().ToList())
                 if (!root.persistent) Engine.DestroyNow(root);
+            Resources.UnloadUnusedAssets();
             active = new Scene(name);
             Time.LevelLoaded();
             Engine.BeginDefer();

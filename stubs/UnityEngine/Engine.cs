@@ -343,6 +343,11 @@ namespace UnityEngine
             return fieldCache[type] = list;
         }
 
+        // A serialized object as Unity makes it: with its parameterless constructor where it has one.
+        internal static object New(Type t) =>
+            t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+
         internal static bool Serializable(Type t)
         {
             if (t.IsArray) return Serializable(t.GetElementType());
@@ -379,7 +384,7 @@ namespace UnityEngine
             if (t.IsValueType && t.Namespace == "UnityEngine") return v;
             if (t.IsDefined(typeof(SerializableAttribute), false) || typeof(Events.UnityEventBase).IsAssignableFrom(t))
             {
-                object copy = t.IsValueType ? Activator.CreateInstance(t) : Activator.CreateInstance(t, true);
+                object copy = New(t);
                 foreach (FieldInfo f in SerializedFields(t)) f.SetValue(copy, CopyValue(f.GetValue(v), map));
                 if (v is Events.UnityEventBase ev) ((Events.UnityEventBase)copy).CopyCallsFrom(ev, map);
                 return copy;

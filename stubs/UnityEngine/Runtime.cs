@@ -37,8 +37,7 @@ namespace UnityEngine
         }
 
         // Places a prefab from Resources in the scene under its own name, as a scene object.
-        public static GameObject Spawn(string path) =>
-            (GameObject)Engine.Clone(Resources.Load<GameObject>(path) ?? throw new ArgumentException("No prefab " + path), null, null, true);
+        public static GameObject Spawn(GameObject prefab) => (GameObject)Engine.Clone(prefab, null, null, true);
         public static void RegisterScene(string name, Action build) => SceneManagement.SceneManager.Register(name, build);
         public static void Frame() => Engine.Frame();
         public static void Run(float seconds)

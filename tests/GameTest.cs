@@ -1,0 +1,46 @@
+// Starts the game as the example does, in a data folder of its own, and captures what it prints.
+using System;
+using System.IO;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    readonly TextWriter console = Console.Out;
+    readonly StringWriter log = new StringWriter();
+    protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Directory.CreateDirectory(DataPath);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+        Console.SetOut(log);
+        AK.Wwise.Event.Posted.Clear();
+        AkSoundEngine.RTPCValues.Clear();
+    }
+
+    protected string Output => log.ToString();
+    protected static void Start(params string[] args) => GameHost.Start(args);
+    protected static void Run(params string[] commands) { foreach (string c in commands) GameHost.Execute(c); }
+    protected static GameObject Find(string path) => GameHost.Find(path);
+    protected static T Find<T>(string path) => GameHost.Find(path).GetComponent<T>();
+
+    // Quits as a user does, then starts again in the same data folder.
+    protected void Restart(params string[] args)
+    {
+        GameHost.Stop();
+        EngineHost.Reset();
+        Start(args);
+    }
+
+    public void Dispose()
+    {
+        GameHost.Stop();
+        EngineHost.Reset();
+        Console.SetOut(console);
+        Directory.Delete(DataPath, true);
+    }
+}

@@ -17,6 +17,8 @@ namespace Mirror
     public class TelepathyTransport : Transport
     {
         public ushort port = 7777;
+        // The TELEPATHY_PORT setting moves every copy on this machine to another port (so test runs don't clash).
+        ushort Port => ushort.TryParse(Environment.GetEnvironmentVariable("TELEPATHY_PORT"), out ushort p) ? p : port;
 
         const int MaxFrameSize = 16 * 1024 * 1024;
         enum Kind { Connected, Data, Disconnected }
@@ -46,17 +48,17 @@ namespace Mirror
             var clients = serverClients = new ConcurrentDictionary<int, TcpClient>();
             try
             {
-                listener = new TcpListener(IPAddress.Loopback, port);
+                listener = new TcpListener(IPAddress.Loopback, Port);
                 listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 listener.Start();
             }
             catch (Exception e)
             {
-                Debug.LogError($"Telepathy Server: could not listen on port {port}: {e.Message}");
+                Debug.LogError($"Telepathy Server: could not listen on port {Port}: {e.Message}");
                 listener = null;
                 return;
             }
-            Debug.Log($"Telepathy Server: listening on port {port}");
+            Debug.Log($"Telepathy Server: listening on port {Port}");
             TcpListener l = listener;
             new Thread(() => AcceptLoop(l, events, clients)) { IsBackground = true, Name = "Telepathy server" }.Start();
         }
@@ -143,11 +145,11 @@ namespace Mirror
                     if (clientEvents != events) { c.Close(); return; }
                     client = c;
                 }
-                c.Connect(ip, port);
+                c.Connect(ip, Port);
             }
             catch (Exception e)
             {
-                Debug.Log($"Telepathy Client: failed to connect to {address}:{port} reason={e.Message}");
+                Debug.Log($"Telepathy Client: failed to connect to {address}:{Port} reason={e.Message}");
                 c?.Close();
                 events.Enqueue(new Event(Kind.Disconnected, 0));
                 return;

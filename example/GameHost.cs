@@ -125,14 +125,19 @@ namespace Example
             else input.Send(parts[1], parts.Length == 3 ? F(parts[2]) : 1f);
         }
 
-        // Turns the local player's camera towards the object and puts the mouse on it.
+        // Turns the local player's camera (its virtual camera, which the main camera follows) towards the object,
+        // puts the mouse on it and looks, so the player senses it.
         static void Aim(string path)
         {
             GameObject target = Find(path);
             Camera camera = Camera.main ?? throw new ArgumentException("No main camera");
             Vector3 point = target.GetComponentInChildren<Collider>() is Collider c ? c.bounds.center : target.transform.position;
-            camera.transform.LookAt(point);
+            var movement = NetworkClient.localPlayer != null ? NetworkClient.localPlayer.GetComponent<PlayerMovement>() : null;
+            Transform eye = movement != null && movement._Camera.activeInHierarchy ? movement._Camera.transform : camera.transform;
+            eye.LookAt(point);
+            camera.transform.SetPositionAndRotation(eye.position, eye.rotation);
             Input.mousePosition = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0);
+            if (movement != null) movement.GetComponent<PlayerInput>().Send("Look", Vector2.zero);
         }
 
         static void Move(float x, float z, float seconds)

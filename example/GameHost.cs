@@ -111,7 +111,8 @@ namespace Example
         static void Select(string text)
         {
             var (go, value) = FindWithArgument(text);
-            var dropdown = go.GetComponent<TMP_Dropdown>() ?? throw new ArgumentException(go.name + " is not a dropdown");
+            if (go.GetComponent<Slider>() is Slider slider) { slider.value = F(value); return; }
+            var dropdown = go.GetComponent<TMP_Dropdown>() ?? throw new ArgumentException(go.name + " is not a dropdown or slider");
             dropdown.value = int.Parse(value);
         }
 

@@ -19,8 +19,9 @@ namespace Example
 
         // The prefabs in Resources/Scenes/Shared that each scene also holds.
         static string[] Shared(string scene) => scene == "Menu"
-            ? new[] { "SaveData", "Network Manager", "Sound Profile Manager" }
-            : new[] { "SaveData", "Sound Profile Manager", "Main Camera", "Event System" };
+            ? new[] { "SaveData", "Network Manager", "Sound Profile Manager", "Options Menu" }
+            : scene == "Lobby" ? new[] { "SaveData", "Sound Profile Manager", "Main Camera", "Event System" }
+            : new[] { "SaveData", "Sound Profile Manager", "Main Camera", "Event System", "Options Menu" };
 
         static void Build(string scene)
         {
@@ -28,8 +29,12 @@ namespace Example
             foreach (GameObject prefab in Resources.LoadAll<GameObject>("Scenes/" + (scene == "Level 2" ? "Level 1" : scene)))
                 EngineHost.Spawn(prefab);
             if (scene == "Menu")
+            {
                 GameObject.Find("Main Menu/Host Button").GetComponent<Button>().onClick
                     .AddPersistentCall(GameObject.Find("Network Manager").GetComponent<BelveliaMatchmaking>(), "HostLobby");
+                GameObject.Find("Main Menu/Options Button").GetComponent<Button>().onClick
+                    .AddPersistentCall(GameObject.Find("Options Menu").GetComponent<OptionsMenu>(), "OpenOptionsMenu");
+            }
         }
     }
 }

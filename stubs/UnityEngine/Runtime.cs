@@ -26,7 +26,8 @@ namespace UnityEngine
             Screen.Reset();
             if (initialized) return;
             initialized = true;
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().ToList())
+            Assembly engine = typeof(EngineHost).Assembly;
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == engine || a.GetReferencedAssemblies().Any(r => r.Name == engine.GetName().Name)).ToList())
             {
                 Type[] types;
                 try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }

@@ -26,8 +26,14 @@ namespace UnityEngine
             Screen.Reset();
             if (initialized) return;
             initialized = true;
+            // The scripts' assemblies: those that use the engine, loaded with what they reference.
             Assembly engine = typeof(EngineHost).Assembly;
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == engine || a.GetReferencedAssemblies().Any(r => r.Name == engine.GetName().Name)).ToList())
+            bool UsesEngine(Assembly a) => a == engine || a.GetReferencedAssemblies().Any(r => r.Name == engine.GetName().Name);
+            for (int pass = 0; pass < 2; pass++)
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().Where(UsesEngine).ToList())
+                    foreach (AssemblyName r in a.GetReferencedAssemblies().Where(r => !r.Name.StartsWith("System") && !r.Name.StartsWith("Microsoft")))
+                        try { Assembly.Load(r); } catch (System.IO.IOException) { }
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().Where(UsesEngine).ToList())
             {
                 Type[] types;
                 try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }

@@ -27,7 +27,7 @@ public class ResourceBox : Workstation
     private void InitializeResourceBox()
     {
         Material = oreResource ? (RawMaterialType)System.Enum.Parse(typeof(RawMaterialType), oreType.ToString()) : (RawMaterialType)System.Enum.Parse(typeof(RawMaterialType), hideType.ToString());
-        canvasTransform.GetComponentInChildren<TextMeshProUGUI>().text = Material.ToString();
+        canvasTransform.GetComponentInChildren<TextMeshProUGUI>(true).text = Material.ToString();
 
         if (isServer)
         {

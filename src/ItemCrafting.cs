@@ -452,7 +452,7 @@ public class ItemCrafting : NetworkBehaviour
         List<string> tempMaterials = new List<string>();
         List<string> tempEnchantments = new List<string>();
         List<string> tempConnections = new List<string>();
-        foreach (GameObject component in targetItem.Components)
+        foreach (GameObject component in playerItem.Components)
         {
             ItemComponent itemComponent = component.GetComponent<ItemComponent>();
             tempComponents.Add(itemComponent.ComponentCode);

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Animations.ParentConstraint): while active, puts its object at the
-// weighted position and rotation of its sources each LateUpdate (no offsets). A MonoBehaviour here so the frame
-// loop runs its LateUpdate.
+// weighted position and rotation of its sources each LateUpdate (no offsets); once Destroy is called on it, it no
+// longer moves its object (RPCs here run at once, so a drop's RPC that places the object would otherwise be undone
+// in the same frame). A MonoBehaviour here so the frame loop runs its LateUpdate.
 using System.Collections.Generic;
 
 namespace UnityEngine.Animations
@@ -24,7 +25,7 @@ namespace UnityEngine.Animations
 
         void LateUpdate()
         {
-            if (!constraintActive) return;
+            if (!constraintActive || Engine.DestroyPending(this)) return;
             float total = 0f;
             Vector3 position = Vector3.zero;
             Quaternion rotation = Quaternion.identity;

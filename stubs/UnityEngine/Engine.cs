@@ -154,6 +154,8 @@ namespace UnityEngine
             pendingDestroy.Add((obj, Time.time + t));
         }
 
+        internal static bool DestroyPending(Object obj) => pendingDestroy.Any(p => ReferenceEquals(p.obj, obj));
+
         internal static void DestroyNow(Object obj)
         {
             if (obj.destroyed) return;
@@ -198,6 +200,9 @@ namespace UnityEngine
 
         internal static void Frame()
         {
+            // The host's input comes between frames, where Unity's input comes after the physics step and what it
+            // destroys is gone before the next one: so what was destroyed between frames goes first.
+            RunPendingDestroys();
             SceneManager.ProcessPendingLoad();
             Time.BeginFrame();
 
@@ -215,12 +220,17 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Running()) if (Object.Alive(mb) && mb.isActiveAndEnabled && mb.started) CallMessage(mb, "LateUpdate");
             RunCoroutines(true);
 
+            RunPendingDestroys();
+            Input.EndFrame();
+        }
+
+        static void RunPendingDestroys()
+        {
             foreach (var p in pendingDestroy.Where(p => p.at <= Time.time).ToList())
             {
                 pendingDestroy.Remove(p);
                 if (!p.obj.destroyed) DestroyNow(p.obj);
             }
-            Input.EndFrame();
         }
 
         internal static Action<float> PhysicsStep;

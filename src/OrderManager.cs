@@ -50,6 +50,7 @@ public class OrderManager : NetworkBehaviour
         }
         else if (order is GenericOrder)
         {
+            order.orderNumber = OrderIndex;
             OrderData data = new OrderData(order as GenericOrder, null, (int)Random.Range(order.targetSize.x, order.targetSize.y + 1), GetRandomName());
             List<OrderData> data2 = new List<OrderData>();
             data2.Add(GetComponent<ItemGeneration>().GenerateGenericOrder(data));

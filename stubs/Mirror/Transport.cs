@@ -37,3 +37,36 @@ namespace Mirror
         public virtual void OnApplicationQuit() => Shutdown();
     }
 }
+
+namespace Mirror
+{
+    // The stand-ins' transports over services that are not available here (Steam, Epic): a server on one accepts no
+    // remote players (a host still plays locally) and a client's connection attempt fails at once, reported through
+    // OnClientDisconnected as a failed connect is.
+    public abstract class UnavailableTransport : Transport
+    {
+        bool connectFailed;
+        protected abstract string Unavailable { get; }
+
+        public override void ClientConnect(string address)
+        {
+            Debug.LogWarning($"{GetType().Name}: {Unavailable}; cannot connect to {address}");
+            connectFailed = true;
+        }
+
+        public override void ClientEarlyUpdate()
+        {
+            if (!connectFailed) return;
+            connectFailed = false;
+            OnClientDisconnected?.Invoke();
+        }
+
+        public override void ClientSend(ArraySegment<byte> segment, int channelId = Channels.Reliable) { }
+        public override void ClientDisconnect() => connectFailed = false;
+        public override void ServerStart() => Debug.LogWarning($"{GetType().Name}: {Unavailable}; no remote player can join.");
+        public override void ServerSend(int connectionId, ArraySegment<byte> segment, int channelId = Channels.Reliable) { }
+        public override void ServerDisconnect(int connectionId) { }
+        public override void ServerStop() { }
+        public override void Shutdown() => connectFailed = false;
+    }
+}

@@ -23,7 +23,6 @@ namespace UnityEngine
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
-        internal static bool loadingAsset;
         internal static int deferDepth;
         static readonly List<GameObject> deferred = new List<GameObject>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
@@ -273,8 +272,6 @@ namespace UnityEngine
             }
             GameObject srcGo = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            bool wasLoading = loadingAsset;
-            loadingAsset = false;
             BeginDefer();
             GameObject root;
             try
@@ -286,8 +283,7 @@ namespace UnityEngine
                 if (parent != null) root.transform.SetParent(parent, false);
                 if (place.HasValue) { root.transform.position = place.Value.pos; root.transform.rotation = place.Value.rot; }
             }
-            finally { loadingAsset = wasLoading; }
-            deferDepth--;
+            finally { deferDepth--; }
             if (deferDepth == 0)
                 foreach (Transform t in root.transform.SelfAndDescendants().ToList())
                     if (t.gameObject.activeInHierarchy) foreach (Component c in t.gameObject.Live.ToList()) Activate(c);

@@ -22,7 +22,7 @@ namespace UnityEngine
         public Scene scene => persistent || transform.root.gameObject.persistent ? new Scene("DontDestroyOnLoad") : transform.root.gameObject.sceneOf;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components) : this(name, Engine.loadingAsset)
+        public GameObject(string name, params Type[] components) : this(name, false)
         {
             foreach (Type t in components) AddComponent(t);
         }

@@ -9,8 +9,7 @@ namespace Example
 {
     public static class Scenes
     {
-        // Level 2 has no layout of its own here: it is played on Level 1's.
-        public static readonly string[] Names = { "Menu", "Lobby", "Level 1", "Level 2" };
+        public static readonly string[] Names = { "Menu", "Lobby", "Level 1" };
 
         public static void Register()
         {
@@ -26,7 +25,7 @@ namespace Example
         static void Build(string scene)
         {
             foreach (string shared in Shared(scene)) EngineHost.Spawn(Resources.Load<GameObject>("Scenes/Shared/" + shared));
-            foreach (GameObject prefab in Resources.LoadAll<GameObject>("Scenes/" + (scene == "Level 2" ? "Level 1" : scene)))
+            foreach (GameObject prefab in Resources.LoadAll<GameObject>("Scenes/" + scene))
                 EngineHost.Spawn(prefab);
             if (scene == "Menu")
             {

@@ -148,18 +148,16 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void ChoosingALevelMovesTheIconAndShowsItsStars()
+    public void ChoosingALevelShowsItsIconAndItsStars()
     {
         Directory.CreateDirectory(Path.Combine(DataPath, "Saves"));
         File.WriteAllText(Path.Combine(DataPath, "Saves", "ProgressionData.txt"),
-            "{\"levelProgression\":[{\"levelNumber\":1,\"soloStars\":1},{\"levelNumber\":2,\"soloStars\":2}]}");
+            "{\"levelProgression\":[{\"levelNumber\":1,\"soloStars\":2}]}");
         Host();
-        Assert.Equal("<b>Solo</b> (1 Player) 1/3 Stars", Difficulty);
-        Run("click Lobby/Canvas/Levels/Level 2");
-        Assert.True(Find("Lobby/Canvas/Levels/Level 2/Target Icon").activeSelf);
-        Assert.Throws<ArgumentException>(() => Find("Lobby/Canvas/Levels/Level 1/Target Icon"));
+        Run("click Lobby/Canvas/Levels/Level 1");
+        Assert.True(Find("Lobby/Canvas/Levels/Level 1/Target Icon").activeSelf);
         Assert.Equal("<b>Solo</b> (1 Player) 2/3 Stars", Difficulty);
-        Assert.Equal(2, Manager.LevelNumber);
+        Assert.Equal(1, Manager.LevelNumber);
     }
 
     [Fact]

@@ -28,7 +28,7 @@ namespace UnityEngine.InputSystem
             if (value == null) return default;
             if (value is TValue v) return v;
             if (typeof(TValue) == typeof(float) && value is IConvertible c) return (TValue)(object)c.ToSingle(null);
-            throw new InvalidOperationException($"Cannot read value of type '{typeof(TValue).Name}' from a {value.GetType().Name} input");
+            throw new InvalidOperationException($"This input holds a {value.GetType().Name}, not a {typeof(TValue).Name}");
         }
 
         // Pressed at or past the default button press point, as in the Input System.

@@ -55,7 +55,7 @@ namespace UnityEngine.SceneManagement
         {
             if (!builders.ContainsKey(sceneName))
             {
-                Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings");
+                Debug.LogError($"There is no scene named '{sceneName}' to load");
                 return null;
             }
             var op = new AsyncOperation();

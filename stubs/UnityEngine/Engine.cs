@@ -261,7 +261,6 @@ namespace UnityEngine
         // ---- Instantiate ----
         internal static Object Clone(Object original, Transform parent, (Vector3 pos, Quaternion rot)? place, bool keepName)
         {
-            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
             {
                 var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);

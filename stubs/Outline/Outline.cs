@@ -1,17 +1,14 @@
-// Stand-in for the outline effect (the Outline component): keeps its mode, colour, width and enabled flag;
-// nothing is drawn.
+// Stand-in for the outline effect (the Outline component): keeps its mode, width and enabled flag; nothing is drawn.
 using UnityEngine;
 
 [DisallowMultipleComponent]
 public class Outline : MonoBehaviour
 {
-    public enum Mode { OutlineAll, OutlineVisible, OutlineHidden, OutlineAndSilhouette, SilhouetteOnly }
+    public enum Mode { OutlineAll, OutlineVisible }
 
     [SerializeField] Mode outlineMode;
-    [SerializeField] Color outlineColor = Color.white;
     [SerializeField] float outlineWidth = 2f;
 
     public Mode OutlineMode { get => outlineMode; set => outlineMode = value; }
-    public Color OutlineColor { get => outlineColor; set => outlineColor = value; }
     public float OutlineWidth { get => outlineWidth; set => outlineWidth = value; }
 }

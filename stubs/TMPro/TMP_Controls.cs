@@ -1,5 +1,4 @@
-// Stand-in for TextMeshPro's controls (TMPro): TMP_InputField (text; a change fires onValueChanged; the host fires
-// onEndEdit after typing) and TMP_Dropdown (options, value; a change fires onValueChanged). Each shows its text on
+// Stand-in for TextMeshPro's controls (TMPro): TMP_InputField (text; the host fires onEndEdit after typing) and TMP_Dropdown (options, value; a change fires onValueChanged). Each shows its text on
 // its text component, as the real ones do. Nothing is drawn.
 using System;
 using System.Collections.Generic;
@@ -12,27 +11,21 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] TMP_Text m_TextComponent;
         [SerializeField] string m_Text = "";
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
         public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public string text
         {
             get => m_Text;
             set
             {
-                value ??= "";
-                if (m_Text == value) return;
-                m_Text = value;
-                if (m_TextComponent != null) m_TextComponent.text = value;
-                m_OnValueChanged.Invoke(value);
+                m_Text = value ?? "";
+                if (m_TextComponent != null) m_TextComponent.text = m_Text;
             }
         }
     }
@@ -44,8 +37,6 @@ namespace TMPro
         {
             [SerializeField] string m_Text;
             public string text { get => m_Text; set => m_Text = value; }
-            public OptionData() { }
-            public OptionData(string text) { m_Text = text; }
         }
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }

@@ -1,15 +1,12 @@
-// Stand-in for the Unity engine's events (UnityEngine.Events): runtime listeners plus persistent calls (a target
-// object, a method name and an optional argument, as a scene or prefab stores them) that Invoke calls.
+// Stand-in for the Unity engine's events (UnityEngine.Events): persistent calls (a target object, a method name and
+// an optional argument, as a scene or prefab stores them) that Invoke calls; UnityAction for the scene-loaded event.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -28,9 +25,6 @@ namespace UnityEngine.Events
             calls.Add(new PersistentCall { target = target, method = methodName });
         public void AddPersistentCall(Object target, string methodName, object argument) =>
             calls.Add(new PersistentCall { target = target, method = methodName, argument = argument, hasArgument = true });
-        public int GetPersistentEventCount() => calls.Count;
-        public Object GetPersistentTarget(int index) => calls[index].target;
-        public string GetPersistentMethodName(int index) => calls[index].method;
 
         internal void CopyCallsFrom(UnityEventBase other, Dictionary<object, object> map)
         {
@@ -70,42 +64,12 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        event UnityAction listeners;
-        public void AddListener(UnityAction call) => listeners += call;
-        public void RemoveListener(UnityAction call) => listeners -= call;
-        public void RemoveAllListeners() => listeners = null;
-        public void Invoke()
-        {
-            InvokePersistent(new object[0]);
-            listeners?.Invoke();
-        }
+        public void Invoke() => InvokePersistent(new object[0]);
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        event UnityAction<T0> listeners;
-        public void AddListener(UnityAction<T0> call) => listeners += call;
-        public void RemoveListener(UnityAction<T0> call) => listeners -= call;
-        public void RemoveAllListeners() => listeners = null;
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(new object[] { arg0 });
-            listeners?.Invoke(arg0);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        event UnityAction<T0, T1> listeners;
-        public void AddListener(UnityAction<T0, T1> call) => listeners += call;
-        public void RemoveListener(UnityAction<T0, T1> call) => listeners -= call;
-        public void RemoveAllListeners() => listeners = null;
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            InvokePersistent(new object[] { arg0, arg1 });
-            listeners?.Invoke(arg0, arg1);
-        }
+        public void Invoke(T0 arg0) => InvokePersistent(new object[] { arg0 });
     }
 }

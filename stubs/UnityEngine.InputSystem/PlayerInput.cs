@@ -21,8 +21,6 @@ namespace UnityEngine.InputSystem
         readonly object value;
         internal InputValue(object value) { this.value = value; }
 
-        public object Get() => value;
-
         public TValue Get<TValue>() where TValue : struct
         {
             if (value == null) return default;

@@ -8,48 +8,29 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
         readonly string sceneName;
         internal Scene(string name) { sceneName = name; }
         public string name => sceneName ?? "";
-        public int buildIndex => SceneManager.BuildIndex(name);
-        public bool IsValid() => sceneName != null;
-        public bool isLoaded => IsValid();
-        public bool Equals(Scene o) => name == o.name;
-        public override bool Equals(object o) => o is Scene s && Equals(s);
-        public override int GetHashCode() => name.GetHashCode();
-        public static bool operator ==(Scene a, Scene b) => a.Equals(b);
-        public static bool operator !=(Scene a, Scene b) => !a.Equals(b);
     }
 
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        static readonly List<string> order = new List<string>();
         static Scene active;
         static (string name, AsyncOperation op)? pending;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCount => 1;
-        public static int sceneCountInBuildSettings => order.Count;
 
-        internal static void Register(string name, Action build)
-        {
-            builders[name] = build;
-            if (!order.Contains(name)) order.Add(name);
-        }
-        internal static int BuildIndex(string name) => order.IndexOf(name);
+        internal static void Register(string name, Action build) => builders[name] = build;
         internal static void Reset() { active = default; pending = null; sceneLoaded = null; }
 
         public static Scene GetActiveScene() => active;
-        public static Scene GetSceneByName(string name) => active.name == name ? active : default;
 
         public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName);
-        public static void LoadScene(int sceneBuildIndex) => LoadSceneAsync(order[sceneBuildIndex]);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -72,7 +53,6 @@ namespace UnityEngine.SceneManagement
                 if (!root.persistent) Engine.DestroyNow(root);
             Resources.UnloadUnusedAssets();
             active = new Scene(name);
-            Time.LevelLoaded();
             Engine.BeginDefer();
             try { builders[name](); }
             finally { Engine.EndDefer(); }

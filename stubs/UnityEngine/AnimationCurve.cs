@@ -8,16 +8,12 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public int length => keys.Length;
 
         public float Evaluate(float time)
         {
@@ -31,8 +27,5 @@ namespace UnityEngine
                 }
             return keys[keys.Length - 1].value;
         }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (CharacterController): an upright capsule collider that Move slides along the
-// other solid colliders without passing into them (stepping up small ledges), recording velocity and grounding.
+// other solid colliders without passing into them (stepping up small ledges), recording velocity.
 using System;
 using System.Collections.Generic;
 
@@ -17,19 +17,16 @@ namespace UnityEngine
         public bool detectCollisions = true;
 
         Vector3 lastVelocity;
-        CollisionFlags lastFlags;
 
         public Vector3 velocity => lastVelocity;
-        public bool isGrounded => (lastFlags & CollisionFlags.Below) != 0;
-        public CollisionFlags collisionFlags => lastFlags;
 
         public CollisionFlags Move(Vector3 motion)
         {
             if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
             Vector3 start = transform.position;
-            lastFlags = Physics.MoveBody(transform, new List<Collider> { this }, c => c.transform.IsChildOf(transform), motion, stepOffset, out _, null);
+            CollisionFlags flags = Physics.MoveBody(transform, new List<Collider> { this }, c => c.transform.IsChildOf(transform), motion, stepOffset, out _, null);
             lastVelocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
-            return lastFlags;
+            return flags;
         }
 
         internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = new Vector3(radius, Math.Max(height * 0.5f, radius), radius); }

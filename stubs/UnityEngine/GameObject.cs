@@ -68,11 +68,10 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type required in new[] { r.m_Type0, r.m_Type1 })
-                {
-                    if (required == typeof(RectTransform) && !(transform is RectTransform)) UseRectTransform();
-                    else if (required != null && required != typeof(RectTransform) && GetComponent(required) == null) AddComponent(required);
-                }
+            {
+                if (r.m_Type0 == typeof(RectTransform) && !(transform is RectTransform)) UseRectTransform();
+                else if (r.m_Type0 != typeof(RectTransform) && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+            }
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);
@@ -84,7 +83,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)Live.FirstOrDefault(c => c is T);
         public Component GetComponent(Type type) => Live.FirstOrDefault(type.IsInstanceOfType);
-        public Component GetComponent(string type) => Live.FirstOrDefault(c => c.GetType().Name == type);
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
@@ -108,18 +106,10 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             foreach (Component c in Live.ToList())
                 if (c is MonoBehaviour) Engine.CallMessage(c, methodName, value);
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Transform t in transform.SelfAndDescendants().ToList())
-                if (t.gameObject.activeInHierarchy) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -137,8 +127,5 @@ namespace UnityEngine
             }
             return Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Engine.AllObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => instanceId;
 
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
@@ -55,20 +54,12 @@ namespace UnityEngine
             (T)Engine.Clone(original, null, (position, rotation), false);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Engine.Clone(original, parent, (position, rotation), false);
-        public static Object Instantiate(Object original) => Engine.Clone(original, null, null, false);
 
         public static T FindObjectOfType<T>() where T : class => FindObjectsOfType<T>().FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : class => Engine.Find<T>(includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : class => Engine.Find<T>(false).ToArray();
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : class => Engine.Find<T>(includeInactive).ToArray();
-        public static Object FindObjectOfType(Type type) => Engine.Find<Object>(false).FirstOrDefault(type.IsInstanceOfType);
-        public static Object[] FindObjectsOfType(Type type) => Engine.Find<Object>(false).Where(type.IsInstanceOfType).ToArray();
     }
 
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum SendMessageOptions { DontRequireReceiver = 1 }
 
     public class ScriptableObject : Object
     {

@@ -57,7 +57,6 @@ namespace UnityEngine
         internal Renderer owner;
 
         Material() { }
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             name = source.name.EndsWith(" (Instance)") ? source.name : source.name + " (Instance)";
@@ -118,7 +117,7 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
+    public enum LightType { Directional = 1, Point = 2 }
 
     public class Light : Behaviour
     {

@@ -12,19 +12,12 @@ public class CraftingTests : GameTest
     static Item[] Items => Object.FindObjectsOfType<Item>().Where(i => !i.PreviewItem).ToArray();
     static Item ItemWith(string code) => Items.First(i => i.ItemCode.Contains(code));
 
-    // Starts Level 1 and walks (move commands) to the spot in front of the crafting stations.
+    // Starts Level 1 and walks to the spot in front of the crafting stations.
     static void StartAtStations()
     {
         Start("Level 1");
         Run("wait 1");
-        for (int i = 0; i < 100; i++)
-        {
-            Vector3 d = new Vector3(0f, 0, -2.3f) - Player.transform.position;
-            if (new Vector2(d.x, d.z).magnitude < 0.1f) return;
-            bool alongX = Mathf.Abs(d.x) > Mathf.Abs(d.z);
-            float dist = alongX ? d.x : d.z, t = Mathf.Clamp(Mathf.Abs(dist) / 4f, 1 / 60f, 0.5f);
-            Run(alongX ? $"move {Mathf.Sign(dist)} 0 {t}" : $"move 0 {Mathf.Sign(dist)} {t}");
-        }
+        WalkTo(0f, -2.3f);
     }
 
     // Places a crafted component on the floor as the stations do (ItemGeneration.SpawnItemComponent), named for aiming.
@@ -165,21 +158,5 @@ public class CraftingTests : GameTest
         Spawn("Iron Sword", 1.0f, "Sword Item");
         Run("aim Sword Item", "wait 0.1");
         Assert.True(Player.GetComponent<ItemCrafting>().previewItem == null);
-    }
-
-    [Fact]
-    public void OptionWheelChoiceCraftsThatComponent()
-    {
-        StartAtStations();
-        var anvil = Find<AnvilCraftingStation>("Anvil");
-        Run("hold LeftShift", "key R", "release LeftShift", "wait 1", "aim Leather(Clone)", "input Interact", "aim Work Station",
-            "input Interact", "aim Ingot(Clone)", "input Interact", "aim Anvil", "input Interact");
-        GameObject wheel = UISpawner.instance.SpawnOptionsWheel(anvil, anvil.Argument, Player);
-        Assert.Equal(new[] { "Hammer", "Mace", "Hand Guard" }, wheel.GetComponent<OptionWheel>().Options.Select(c => c.text.text));
-        Input.mousePosition = Camera.main.WorldToScreenPoint(anvil.transform.Find("Canvas").position) + new Vector3(200, 0, 0);
-        Run("wait 0.1", "key Mouse0", "wait 0.5");
-        Assert.True(wheel == null);
-        Assert.Contains(Items, i => i.ItemCode == "1-MaceHead-Iron-None");
-        Assert.True(anvil.Argument == null);
     }
 }

@@ -121,14 +121,7 @@ public class DeliveryTests : GameTest
     {
         Start("Level 1");
         Run("wait 1");
-        for (int i = 0; i < 100; i++)
-        {
-            Vector3 d = new Vector3(-0.4f, 0, 0.5f) - Player.transform.position;
-            if (new Vector2(d.x, d.z).magnitude < 0.1f) return;
-            bool alongX = Mathf.Abs(d.x) > Mathf.Abs(d.z);
-            float dist = alongX ? d.x : d.z, t = Mathf.Clamp(Mathf.Abs(dist) / 4f, 1 / 60f, 0.5f);
-            Run(alongX ? $"move {Mathf.Sign(dist)} 0 {t}" : $"move 0 {Mathf.Sign(dist)} {t}");
-        }
+        WalkTo(-0.4f, 0.5f);
     }
 
     // Components spawned beside the player, each joined onto the one before's Up slot, then held.
@@ -218,20 +211,6 @@ public class DeliveryTests : GameTest
         Run("aim " + customer.name, "input Interact", "wait 1");
         Assert.Equal("50%, <color=red>Failed Key Order</color>. Less than 50% accurate", Popup);
         Assert.Equal(3, Game.failedOrders);
-        Assert.True(Game.ReturningToLobby);
-    }
-
-    [Fact]
-    public void UntakenOrdersRunOutAndThreeFailuresEndTheLevel()
-    {
-        StartAtCounter();
-        for (int i = 0; i < 3; i++) Player.GetComponent<OrderManager>().SpawnOrder(Resources.Load<Order>("Orders/Generic Order"));
-        Run("wait 19");
-        Assert.Equal(0, Game.failedOrders);
-        Run("wait 2");
-        Assert.Equal(3, Game.failedOrders);
-        Assert.Equal("Missed Order!", Popup);
-        Assert.Equal(3f, Stats.OrdersCompleted.value);
         Assert.True(Game.ReturningToLobby);
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using Example;
+using Mirror;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +28,19 @@ public abstract class GameTest : IDisposable
     protected static void Run(params string[] commands) { foreach (string c in commands) GameHost.Execute(c); }
     protected static GameObject Find(string path) => GameHost.Find(path);
     protected static T Find<T>(string path) => GameHost.Find(path).GetComponent<T>();
+
+    // Walks the local player with move commands, along the farther axis first, to within 0.1 of x, z.
+    protected static void WalkTo(float x, float z)
+    {
+        for (int i = 0; i < 100; i++)
+        {
+            Vector3 d = new Vector3(x, 0, z) - NetworkClient.localPlayer.transform.position;
+            if (new Vector2(d.x, d.z).magnitude < 0.1f) return;
+            bool alongX = Math.Abs(d.x) > Math.Abs(d.z);
+            float dist = alongX ? d.x : d.z, t = Math.Clamp(Math.Abs(dist) / 4f, 1 / 60f, 0.5f);
+            Run(alongX ? $"move {Math.Sign(dist)} 0 {t}" : $"move 0 {Math.Sign(dist)} {t}");
+        }
+    }
 
     // Quits as a user does, then starts again in the same data folder.
     protected void Restart(params string[] args)

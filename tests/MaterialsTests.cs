@@ -1,5 +1,4 @@
 // Materials jobs: gather (J12), smelt (J13), tan (J14), hold, drop, throw (J17), move and the lift (J22).
-using System;
 using Mirror;
 using UnityEngine;
 using Xunit;
@@ -11,19 +10,6 @@ public class MaterialsTests : GameTest
     static Vector3 At => Player.transform.position;
 
     static void OpenShop() => Run("hold LeftShift", "key RightShift", "release LeftShift");
-
-    // Walks along x, then along z, letting go on the spot (the player stops when the input stops).
-    static void WalkTo(float x, float z)
-    {
-        for (int axis = 0; axis < 3; axis += 2)
-        {
-            float target = axis == 0 ? x : z, sign = Math.Sign(target - At[axis]);
-            if (Math.Abs(target - At[axis]) < 0.05f) continue;
-            Run(axis == 0 ? $"input Move {sign} 0" : $"input Move 0 {sign}");
-            for (int i = 0; i < 600 && (target - At[axis]) * sign > 0.04f; i++) Run("");
-            Run("input Move 0 0");
-        }
-    }
 
     // Turns the player's view to a point: the brain puts the main camera where the player's camera looks.
     static void LookAt(Vector3 point)

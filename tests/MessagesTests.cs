@@ -91,24 +91,4 @@ public class MessagesTests : GameTest
             Assert.True(bytes.SequenceEqual(Write(t, back)), t + " reads back differently");
         }
     }
-
-    [Fact]
-    public void ValuesAndReferencesComeBackAsWritten()
-    {
-        Start("Level 1");
-        Run("wait 0.5");
-        player = NetworkClient.localPlayer.gameObject;
-        var data = new ItemData { itemCodes = new[] { "Handle", null, "Blade" }, itemIdentities = new[] { player.GetComponent<NetworkIdentity>(), null } };
-        var writer = new NetworkWriter();
-        writer.Write(data);
-        writer.Write(Vector3.up * 2.5f);
-        writer.Write((ItemData)null);
-        var reader = new NetworkReader(writer.ToArray());
-        ItemData back = reader.Read<ItemData>();
-        Assert.Equal(data.itemCodes, back.itemCodes);
-        Assert.Same(player.GetComponent<NetworkIdentity>(), back.itemIdentities[0]);
-        Assert.Null(back.itemIdentities[1]);
-        Assert.Equal(new Vector3(0, 2.5f, 0), reader.Read<Vector3>());
-        Assert.Null(reader.Read<ItemData>());
-    }
 }

@@ -163,9 +163,18 @@ namespace Example
             {
                 Console.WriteLine($"{EngineHost.PathOf(go.transform)} at {go.transform.position} {(go.activeInHierarchy ? "active" : "inactive")}");
                 foreach (Component c in go.GetComponents<Component>())
-                    Console.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : ""));
+                    Console.WriteLine("  " + c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : "") + State(c));
             }
         }
+
+        // What a player sees of an animator (its parameters) or a book (its open page).
+        static string State(Component c) => c switch
+        {
+            Animator a when a.parameters.Length > 0 => ": " + string.Join(", ", a.parameters.Select(p =>
+                p.name + "=" + (p.type == AnimatorControllerParameterType.Float ? a.GetFloat(p.name) : (object)a.GetBool(p.name)))),
+            Book book => $": current page {book.currentPage} of {book.TotalPageCount}",
+            _ => "",
+        };
 
         // Quitting as the engine does: OnApplicationQuit on every script, then the network stops.
         public static void Stop()

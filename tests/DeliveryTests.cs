@@ -12,7 +12,7 @@ public class DeliveryTests : GameTest
     static PlayerStats Stats => SaveData.instance.playerStats;
     static string Popup => PopupNotification.instance.popupText.text;
     static string Warning => WarningText.instance.Text.text;
-    static string[] Posted => AK.Wwise.Event.Posted.Select(p => p.eventName).ToArray();
+    string[] Posted => Output.Split('\n').Where(l => l.StartsWith("Wwise event ")).ToArray();
 
     [Fact]
     public void PinStationKeepsAHeldItemAndGivesItBack()
@@ -59,18 +59,20 @@ public class DeliveryTests : GameTest
         Book pages = book.autoFlip.ControledBook;
         var animator = book.GetComponent<Animator>();
         Assert.True(animator.GetBool("Open"));
-        Assert.Contains("Play_Page_Turn", Posted);
+        Assert.Contains("Wwise event Play_Page_Turn posted on Tutorial Book", Posted);
         Assert.Same(pages.background, book.leftPicture.sprite);
         Assert.Same(pages.bookPages[0], book.rightPicture.sprite);
 
         Run("input CycleRight", "input CycleRight", "input CycleLeft");
         Assert.Equal(2, pages.currentPage);
-        Run("input CycleRight");
+        Run("input CycleRight", "find Book Canvas");
         Assert.Equal(4, pages.currentPage);
+        Assert.Contains("  Book: current page 4 of 4", Output);
 
         Assert.False(animator.GetBool("Close"));
-        Run("input Throw 1", "input Throw 0");
+        Run("input Throw 1", "input Throw 0", "find Tutorial Book");
         Assert.True(animator.GetBool("Close"));
+        Assert.Contains("  Animator: Open=True, Close=True", Output);
         Assert.Same(pages.bookPages[3], book.leftPicture.sprite);
         Assert.Same(pages.background, book.rightPicture.sprite);
         Run("input CycleLeft");
@@ -104,16 +106,18 @@ public class DeliveryTests : GameTest
         Run("wait 1");
         var components = Resources.LoadAll<ItemComponent>("Items/Item Components");
         var generation = Player.GetComponent<ItemGeneration>();
-        generation.SpawnItemComponent(components.First(c => c.materialType == RefinedMaterialType.Iron).name, new Vector3(0, 1, 2));
+        string iron = components.First(c => c.materialType == RefinedMaterialType.Iron).name;
+        generation.SpawnItemComponent(iron, new Vector3(0, 1, 2));
         Run("wait 0.1");
-        Assert.Equal(new[] { "Play_Craft_Metal" }, Posted);
-        generation.SpawnItemComponent(components.First(c => c.materialType == RefinedMaterialType.DeerLeather).name, new Vector3(1, 1, 2));
+        Assert.Equal(new[] { $"Wwise event Play_Craft_Metal posted on {iron}(Clone)" }, Posted);
+        string leather = components.First(c => c.materialType == RefinedMaterialType.DeerLeather).name;
+        generation.SpawnItemComponent(leather, new Vector3(1, 1, 2));
         Run("wait 0.1");
-        Assert.Equal("Play_Craft_Default", Posted.Last());
+        Assert.Equal($"Wwise event Play_Craft_Default posted on {leather}(Clone)", Posted.Last());
 
-        AK.Wwise.Event.Posted.Clear();
+        int posted = Posted.Length;
         SoundProfileManager.instance.PlaySoundEvent(UIType.Menu, "applause");
-        Assert.Empty(Posted);
+        Assert.Equal(posted, Posted.Length);
     }
 
     // Starts Level 1 and walks to the spot in front of the order counter.

@@ -19,8 +19,6 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
         Console.SetOut(log);
-        AK.Wwise.Event.Posted.Clear();
-        AkSoundEngine.RTPCValues.Clear();
     }
 
     protected string Output => log.ToString();

@@ -50,15 +50,15 @@ public class MenuTests : GameTest
         Assert.Equal(50, Find<Slider>("Options Menu/Options/Master Volume/Slider").value);
         Run("select Options Menu/Options/Master Volume/Slider 72.6", "select Options Menu/Options/Screen Mode/Dropdown 2",
             "select Options Menu/Options/Resolution/Dropdown 0");
-        Assert.Equal(72, AkSoundEngine.RTPCValues["MasterVolume"]);
-        Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
-        Assert.Equal(1280, Screen.width);
+        Assert.Contains("Wwise RTPC MasterVolume set to 72", Output);
+        Assert.Contains("Screen set to 1280 x 720, Windowed", Output);
         Assert.False(File.Exists(Path.Combine(DataPath, "Saves", "PlayerPreferences.txt")));
         Run("click Options Menu/Options/Close");
         Assert.Throws<System.ArgumentException>(() => Find("Options Menu/Options"));
         Assert.Contains("\"MasterVolume\":72", File.ReadAllText(Path.Combine(DataPath, "Saves", "PlayerPreferences.txt")));
+        int before = Output.Length;
         Restart();
-        Assert.Equal(72, AkSoundEngine.RTPCValues["MasterVolume"]);
+        Assert.Contains("Wwise RTPC MasterVolume set to 72", Output.Substring(before));
         Run("click Main Menu/Options Button");
         Assert.Equal(2, Find<TMP_Dropdown>("Options Menu/Options/Screen Mode/Dropdown").value);
         Assert.Equal(0, Find<TMP_Dropdown>("Options Menu/Options/Resolution/Dropdown").value);

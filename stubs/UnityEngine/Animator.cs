@@ -1,10 +1,19 @@
 // Stand-in for the Unity engine (Animator): keeps the parameters and IK goals the scripts set (triggers are kept
-// as set booleans); no animation is played.
+// as set booleans) and lists the parameters set; no animation is played.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, RightHand = 3 }
+
+    public enum AnimatorControllerParameterType { Float = 1, Bool = 4 }
+
+    public class AnimatorControllerParameter
+    {
+        public string name;
+        public AnimatorControllerParameterType type;
+    }
 
     public class Animator : Behaviour
     {
@@ -14,6 +23,10 @@ namespace UnityEngine
         readonly Dictionary<AvatarIKGoal, Quaternion> ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
         readonly Dictionary<AvatarIKGoal, float> ikPositionWeights = new Dictionary<AvatarIKGoal, float>();
         readonly Dictionary<AvatarIKGoal, float> ikRotationWeights = new Dictionary<AvatarIKGoal, float>();
+
+        public AnimatorControllerParameter[] parameters =>
+            bools.Keys.Select(n => new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Bool })
+                .Concat(floats.Keys.Select(n => new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Float })).ToArray();
 
         public void SetTrigger(string name) => bools[name] = true;
         public void SetBool(string name, bool value) => bools[name] = value;

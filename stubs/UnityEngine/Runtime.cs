@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's runtime services: Time (fixed 1/60 s frames scaled by timeScale), Debug
 // (prints to standard output), Application (data folder from the GAME_DATA_PATH setting, version and layers from
-// Resources/ProjectSettings.json), Input fed by the host one frame at a time, Cursor, Screen, LayerMask, and
-// EngineHost, through which the host program runs frames.
+// Resources/ProjectSettings.json), Input fed by the host one frame at a time, Cursor, Screen (a resolution set is
+// printed), LayerMask, and EngineHost, through which the host program runs frames.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -157,7 +157,11 @@ namespace UnityEngine
         public static int height { get; private set; }
         public static FullScreenMode fullScreenMode { get; set; }
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
+        public static void SetResolution(int w, int h, FullScreenMode mode)
+        {
+            width = w; height = h; fullScreenMode = mode;
+            Console.WriteLine($"Screen set to {w} x {h}, {mode}");
+        }
         internal static void Reset() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.FullScreenWindow; }
     }
 

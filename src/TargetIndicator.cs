@@ -43,10 +43,10 @@ public class TargetIndicator : MonoBehaviour
             return;
         }
         Vector3 screenPoint = targetCamera.WorldToScreenPoint(target.transform.position + offset);
-        // A point behind the camera comes out mirrored, so it is flipped back to the target's side.
+        // A point behind the camera comes out mirrored, so it is mirrored back about the screen centre.
         if (screenPoint.z < 0)
         {
-            screenPoint *= -1;
+            screenPoint = new Vector3(Screen.width, Screen.height, 0) - screenPoint;
         }
         screenPoint.x = Mathf.Clamp(screenPoint.x, screenMargin, Screen.width - screenMargin);
         screenPoint.y = Mathf.Clamp(screenPoint.y, screenMargin, Screen.height - screenMargin);

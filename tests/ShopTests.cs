@@ -37,6 +37,10 @@ public class ShopTests : GameTest
         Assert.Empty(Labels());
         Run("wait 1");
         Assert.Equal(new[] { "Open the shop when you're ready!" }, Labels());
+        // With the sign behind and to the left of the view, the marker stands on the left edge, not in a corner.
+        Run("aim Anvil");
+        Vector3 marker = Object.FindObjectOfType<TargetIndicator>().transform.position;
+        Assert.True(marker.x < Screen.width / 2f && marker.y > 100, "marker at " + marker);
         Run("wait 15");
         Assert.Empty(Labels());
         Run("wait 20");
@@ -155,6 +159,7 @@ public class ShopTests : GameTest
         Run("wait 1");
         Vector3 paper = customer.orderPaper.transform.position;
         Assert.True(Vector3.Distance(Find("Order Station").transform.position, paper) < 1.5f);
+        Assert.True(customer.orderPaper.GetComponent<Collider>().bounds.size.y < 0.05f, "the paper lies flat");
 
         // The customer now walks off out of reach, so the call is made as PlayerControl.CmdInteract makes it
         // for empty hands.

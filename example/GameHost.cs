@@ -36,6 +36,20 @@ namespace Example
 
         public static void Frame() => EngineHost.Frame();
 
+        // Runs the game for that long: at once when alone, at the clock's pace while another copy plays along
+        // (both copies' frames must then keep the same time).
+        static void Run(float seconds)
+        {
+            if (NetworkServer.connections.Count < 2 && (NetworkServer.active || !NetworkClient.active)) { EngineHost.Run(seconds); return; }
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int frame = 1; frame <= Math.Max(1, Math.Round(seconds / Time.Step)); frame++)
+            {
+                Frame();
+                int ahead = (int)(frame * Time.Step * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+            }
+        }
+
         public static void Execute(string line)
         {
             string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -54,7 +68,7 @@ namespace Example
                     case "input": SendInput(parts); break;
                     case "aim": Aim(rest); break;
                     case "move": Move(F(parts[1]), F(parts[2]), F(parts[3])); return;
-                    case "wait": EngineHost.Run(F(parts[1])); return;
+                    case "wait": Run(F(parts[1])); return;
                     case "screen": Screen(); return;
                     case "find": Describe(rest); return;
                     case "quit": Stop(); return;
@@ -145,7 +159,7 @@ namespace Example
         {
             var input = LocalPlayer().GetComponent<PlayerInput>();
             input.Send("Move", new Vector2(x, z));
-            EngineHost.Run(seconds);
+            Run(seconds);
             input.Send("Move", Vector2.zero);
             Frame();
         }

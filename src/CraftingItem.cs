@@ -39,7 +39,7 @@ public class CraftingItem : NetworkMovable, IInteractable, IHoldable
 
 	public void CmdHoldServerCallback(NetworkIdentity identity, NetworkIdentity holdidentity)
 	{
-		this.CmdHoldServer(holdidentity, identity.connectionToClient);
+		this.CmdHoldServer(holdidentity);
 	}
 
 	[Command(requiresAuthority = false)]
@@ -70,7 +70,7 @@ public class CraftingItem : NetworkMovable, IInteractable, IHoldable
 
 	public void CmdDroppedServerCallback(NetworkIdentity identity, NetworkIdentity holdidentity)
 	{
-		this.CmdDroppedServer(holdidentity, identity.connectionToClient);
+		this.CmdDroppedServer(holdidentity);
 	}
 
 	[Command(requiresAuthority = false)]

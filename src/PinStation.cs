@@ -12,9 +12,9 @@ public class PinStation : Workstation
         NetworkIdentity identity = caller.GetComponent<NetworkIdentity>();
         if(pinnedItem == null && parameters != null && parameters[0] != null)
         {
+            DropHoldObject(identity.connectionToClient, parameters[0].GetComponent<NetworkIdentity>());
             user = caller;
             identity.GetComponent<PlayerControl>().OnThrowHoldObjectCallback += PinItem;
-            DropHoldObject(identity.connectionToClient, parameters[0].GetComponent<NetworkIdentity>());
         }
         else if(pinnedItem != null && parameters == null)
         {

@@ -545,11 +545,11 @@ public class PlayerControl : NetworkBehaviour {
 
     [Command]
     private void CmdRevive() {
+        RpcRevive();
+
         if (this.ragDoll) {
             NetworkServer.Destroy(this.ragDoll);
         }
-
-        RpcRevive();
     }
 
     [ClientRpc]

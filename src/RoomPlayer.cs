@@ -169,7 +169,7 @@ public class RoomPlayer : NetworkBehaviour
                 clientPingTime += Time.unscaledDeltaTime;
                 if (clientPingTime >= 0.5)
                 {
-                    HUD.instance.DisconnectPage.GetComponentInChildren<TextMeshProUGUI>().text = "Waiting to reconnect...";
+                    HUD.instance.DisconnectPage.GetComponentInChildren<TextMeshProUGUI>(true).text = "Waiting to reconnect...";
                     GameManager.instance.PauseGame();
                 }
                 else
@@ -185,7 +185,7 @@ public class RoomPlayer : NetworkBehaviour
     [ClientRpc]
     public void UpdateDisconnectPage(string text)
     {
-        HUD.instance.DisconnectPage.GetComponentInChildren<TextMeshProUGUI>().text = text;
+        HUD.instance.DisconnectPage.GetComponentInChildren<TextMeshProUGUI>(true).text = text;
     }
 
     [ClientRpc]

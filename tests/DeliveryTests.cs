@@ -27,7 +27,7 @@ public class DeliveryTests : GameTest
         Assert.True(Vector3.Distance(station.transform.position, book.transform.position) < 0.01f);
         Assert.True(book.GetComponent<Rigidbody>().isKinematic);
 
-        Run("aim Pin Station", "input Interact");
+        Run("aim Pin Station", "input Interact", "wait 0.2");
         Assert.Same(book, Player.HoldObject);
         Assert.Null(station.pinnedItem);
     }
@@ -36,16 +36,16 @@ public class DeliveryTests : GameTest
     public void PinStationWarnsWhenEmptyOrFullAndFreesWhenItsItemIsTaken()
     {
         Start("Level 1");
+        Run("wait 1", "aim Pin Station", "input Interact", "wait 0.2");
         var station = Find<PinStation>("Pin Station");
-        Run("wait 1", "aim Pin Station", "input Interact");
         Assert.Equal("Need something in order to pin here", Warning);
-        Run("aim Tutorial Book", "input Interact", "aim Pin Station", "input Interact");
+        Run("aim Tutorial Book", "input Interact", "wait 0.2", "aim Pin Station", "input Interact");
         Player.GetComponent<ItemGeneration>().SpawnIngotMaterial("Iron");
-        Run("wait 1", "aim Ingot(Clone)", "input Interact", "aim Pin Station", "input Interact");
+        Run("wait 1", "aim Ingot(Clone)", "input Interact", "wait 0.2", "aim Pin Station", "input Interact", "wait 0.2");
         Assert.Equal("Something is already pinned here", Warning);
         Assert.Equal("Ingot(Clone)", Player.HoldObject.name);
 
-        Run("input Throw 1", "input Throw 0", "aim Tutorial Book", "input Interact");
+        Run("input Throw 1", "input Throw 0", "aim Tutorial Book", "input Interact", "wait 0.2");
         Assert.Equal("Tutorial Book", Player.HoldObject.name);
         Assert.Null(station.pinnedItem);
     }
@@ -152,7 +152,7 @@ public class DeliveryTests : GameTest
     static Customer TakeOrder(string order)
     {
         Customer customer = Arrive(order);
-        Run("aim " + customer.name, "input Interact");
+        Run("aim " + customer.name, "input Interact", "wait 0.3");
         return customer;
     }
 
@@ -165,7 +165,7 @@ public class DeliveryTests : GameTest
         Player.GetComponent<ItemGeneration>().GenerateItem(customer.targetItem.gameObject, customer.orderData.baseOrder, false);
         Run("wait 1");
         UnityEngine.Object.FindObjectsOfType<Item>().Single(i => i != customer.targetItem).name = "Copy";
-        Run("aim Copy", "input Interact", "aim " + customer.name, "input Interact", "aim " + customer.name, "input Interact");
+        Run("aim Copy", "input Interact", "aim " + customer.name, "input Interact", "wait 0.3", "aim " + customer.name, "input Interact", "wait 0.3");
         Assert.Equal("100%, <color=green>Order Completed</color>", Popup);
         Assert.Equal(100f, Game.points);
     }
@@ -179,7 +179,7 @@ public class DeliveryTests : GameTest
         Customer customer = TakeOrder("Key Order");
         GameObject item = Player.HoldObject;
         Assert.Equal(1f, Stats.OrdersManaged.value);
-        Run("aim " + customer.name, "input Interact");
+        Run("aim " + customer.name, "input Interact", "wait 0.3");
         Assert.Equal("75%, <color=green>Order Completed</color>", Popup);
         Assert.Equal(75f, Game.points);
         Assert.Equal(0, Game.failedOrders);
@@ -198,7 +198,7 @@ public class DeliveryTests : GameTest
         StartAtCounter();
         HoldItem("Iron Sword");
         Customer customer = TakeOrder("Generic Order");
-        Run("aim " + customer.name, "input Interact");
+        Run("aim " + customer.name, "input Interact", "wait 0.3");
         Assert.Contains("%, <color=red>Failed Order</color>. Less than 50% accurate", Popup);
         Assert.Equal(0f, Game.points);
         Assert.Equal(1, Game.failedOrders);

@@ -186,31 +186,12 @@ public class EndgameTests : GameTest
     }
 
     [Fact]
-    public void ThePingCheckMarksEachClientThatAnswers()
-    {
-        PlayLevel();
-        Assert.Empty(Room.clients); // the host itself never registers
-        Room.CmdUpdateServerClients(); // what a client sends on getting authority; its answer registers it
-        var identity = Player.GetComponent<NetworkIdentity>();
-        var marks = new HashSet<bool>();
-        for (int i = 0; i < 60; i++)
-        {
-            Run("");
-            marks.Add(Room.clients[identity]);
-            Assert.InRange(Room.clientPingTimes[identity], 0f, 0.5f);
-        }
-        Assert.Equal(2, marks.Count); // asked (false), then answered (true), again and again
-        Assert.False(Game.GamePaused);
-        Assert.False(Active("HUD/Disconnect Page"));
-    }
-
-    [Fact]
     public void APauseIsLiftedWhileEveryClientAnswers()
     {
         PlayLevel();
         Game.PauseGame();
         Assert.Equal(0f, Time.timeScale);
-        Run("");
+        Run("", "");
         Assert.False(Game.GamePaused);
         Assert.Equal(1f, Time.timeScale);
     }

@@ -27,14 +27,15 @@ public abstract class GameTest : IDisposable
     protected static GameObject Find(string path) => GameHost.Find(path);
     protected static T Find<T>(string path) => GameHost.Find(path).GetComponent<T>();
 
-    // Walks the local player with move commands, along the farther axis first, to within 0.1 of x, z.
+    // Walks the local player with move commands, along x first (the spawn points stand in a row along x), to
+    // within 0.1 of x, z.
     protected static void WalkTo(float x, float z)
     {
         for (int i = 0; i < 100; i++)
         {
             Vector3 d = new Vector3(x, 0, z) - NetworkClient.localPlayer.transform.position;
             if (new Vector2(d.x, d.z).magnitude < 0.1f) return;
-            bool alongX = Math.Abs(d.x) > Math.Abs(d.z);
+            bool alongX = Math.Abs(d.x) > 0.07f;
             float dist = alongX ? d.x : d.z, t = Math.Clamp(Math.Abs(dist) / 4f, 1 / 60f, 0.5f);
             Run(alongX ? $"move {Math.Sign(dist)} 0 {t}" : $"move 0 {Math.Sign(dist)} {t}");
         }

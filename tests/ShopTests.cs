@@ -147,8 +147,10 @@ public class ShopTests : GameTest
     public void TakingAnOrderMovesThePaperToTheCounterOnce()
     {
         Customer customer = OpenAndWaitForCustomer(12.5f);
+        WalkTo(-0.4f, 0.5f);
         float managed = SaveData.instance.playerStats.OrdersManaged.value;
         Interact(customer.name);
+        Run("wait 0.2");
         Assert.Contains("Interact Customer", Output);
         Assert.Equal(Customer.CustomerState.WaitingAwayFromCounter, customer.state);
         Assert.False(customer.bubble.activeSelf);

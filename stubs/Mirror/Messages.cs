@@ -1,5 +1,6 @@
-// Stand-in for Mirror networking: the network message types that Mirror.Generated.cs reads and writes. Ready,
-// NotReady, AddPlayer and Scene messages travel between a host and a remote client over the transport.
+// Stand-in for Mirror networking: the network message types that Mirror.Generated.cs reads and writes, and how they
+// are framed. Between a host and a remote client they travel over the transport; the host's own client and server
+// hand the same bytes to each other through a queue.
 using System;
 using UnityEngine;
 
@@ -71,25 +72,22 @@ namespace Mirror
     // The server's answer once OnServerConnect kept a remote connection: the joining side then runs OnClientConnect.
     internal struct AcceptMessage : NetworkMessage { }
 
-    // Frames on the wire: a ushort message id, then the message written by its registered Writer<T>.
+    // Frames on the wire: a ushort message id (the type's place in this list), then the message written by its
+    // registered Writer<T>.
     internal static class MessagePacking
     {
-        const ushort Accept = 1, Ready = 2, NotReady = 3, AddPlayer = 4, Scene = 5;
-
-        static ushort Id(object message) => message switch
+        static readonly Type[] types =
         {
-            AcceptMessage _ => Accept,
-            ReadyMessage _ => Ready,
-            NotReadyMessage _ => NotReady,
-            AddPlayerMessage _ => AddPlayer,
-            SceneMessage _ => Scene,
-            _ => throw new ArgumentException($"{message.GetType()} is not sent over the transport"),
+            typeof(AcceptMessage), typeof(ReadyMessage), typeof(NotReadyMessage), typeof(AddPlayerMessage), typeof(SceneMessage),
+            typeof(CommandMessage), typeof(RpcMessage), typeof(SpawnMessage), typeof(ObjectSpawnStartedMessage),
+            typeof(ObjectSpawnFinishedMessage), typeof(ObjectDestroyMessage), typeof(ObjectHideMessage),
+            typeof(EntityStateMessage), typeof(NetworkPingMessage), typeof(NetworkPongMessage),
         };
 
         internal static ArraySegment<byte> Pack<T>(T message) where T : struct, NetworkMessage
         {
             var writer = new NetworkWriter();
-            writer.WriteUShort(Id(message));
+            writer.WriteUShort((ushort)Array.IndexOf(types, typeof(T)));
             if (!(message is AcceptMessage)) writer.Write(message);
             return writer.ToArraySegment();
         }
@@ -98,15 +96,9 @@ namespace Mirror
         internal static object Unpack(ArraySegment<byte> data)
         {
             var reader = new NetworkReader(data);
-            switch (reader.ReadUShort())
-            {
-                case Accept: return new AcceptMessage();
-                case Ready: return reader.Read<ReadyMessage>();
-                case NotReady: return reader.Read<NotReadyMessage>();
-                case AddPlayer: return reader.Read<AddPlayerMessage>();
-                case Scene: return reader.Read<SceneMessage>();
-                default: return null;
-            }
+            ushort id = reader.ReadUShort();
+            if (id >= types.Length) return null;
+            return id == 0 ? new AcceptMessage() : RemoteCalls.RemoteProcedureCalls.Serializer(types[id]).read(reader);
         }
     }
 }

@@ -1,28 +1,14 @@
 // Stand-in for Mirror networking: NetworkBehaviour, the base of networked scripts. Its state (isServer, isClient,
 // isLocalPlayer, hasAuthority, netId, connections) is read from the object's NetworkIdentity, which also calls the
 // virtual OnStart*/OnStop* callbacks when Mirror would.
+using System.Reflection;
 using UnityEngine;
 
 namespace Mirror
 {
     public class NetworkBehaviour : MonoBehaviour
     {
-        bool reportedMissingIdentity;
-
-        public NetworkIdentity netIdentity
-        {
-            get
-            {
-                NetworkIdentity identity = GetComponent<NetworkIdentity>();
-                if (identity == null) identity = GetComponentInParent<NetworkIdentity>();
-                if (identity == null && !reportedMissingIdentity)
-                {
-                    reportedMissingIdentity = true;
-                    Debug.LogError($"There is no NetworkIdentity on {name}. Please add one.");
-                }
-                return identity;
-            }
-        }
+        public NetworkIdentity netIdentity => GetComponent<NetworkIdentity>() ?? GetComponentInParent<NetworkIdentity>();
 
         public bool isServer { get { NetworkIdentity i = netIdentity; return i != null && i.isServer; } }
         public bool isClient { get { NetworkIdentity i = netIdentity; return i != null && i.isClient; } }
@@ -54,15 +40,39 @@ namespace Mirror
         }
     }
 
-    // Mirror's animator sync: sets the trigger on the animator (the local one is the only one in this process).
+    // Mirror's animator sync: a trigger set where it may be (on the server, or with clientAuthority on the owning
+    // client) is set on that animator and reaches the other clients through a command and an RPC.
     public class NetworkAnimator : NetworkBehaviour
     {
         public Animator animator;
+        public bool clientAuthority;
 
         public void SetTrigger(string triggerName)
         {
-            if (animator == null) animator = GetComponent<Animator>();
+            if (clientAuthority ? !hasAuthority : !isServer)
+            {
+                Debug.LogWarning($"{name}: the trigger {triggerName} is set by the {(clientAuthority ? "owning client" : "server")} only");
+                return;
+            }
             animator.SetTrigger(triggerName);
+            if (isServer) RpcTrigger(triggerName);
+            else CmdTrigger(triggerName);
+        }
+
+        // No weaver runs over the stand-ins: these two hand themselves to the remote calls as woven methods do.
+        [Command]
+        void CmdTrigger(string triggerName)
+        {
+            if (RemoteCalls.RemoteProcedureCalls.Intercept(this, MethodBase.GetCurrentMethod().MethodHandle, new object[] { triggerName })) return;
+            if (!hasAuthority) animator.SetTrigger(triggerName);
+            RpcTrigger(triggerName);
+        }
+
+        [ClientRpc]
+        void RpcTrigger(string triggerName)
+        {
+            if (RemoteCalls.RemoteProcedureCalls.Intercept(this, MethodBase.GetCurrentMethod().MethodHandle, new object[] { triggerName })) return;
+            if (!isServer && !(clientAuthority && hasAuthority)) animator.SetTrigger(triggerName);
         }
     }
 }

@@ -1,6 +1,8 @@
-// Stand-in for Mirror networking: the client. In a host it is joined to the server by a local connection; a remote
-// client connects through the active transport, counts as connected once the server accepts it, and follows the
-// server's scene. Keeps the registered prefabs, the objects this client sees by netId, and the local player.
+// Stand-in for Mirror networking: the client. In a host it is joined to the server by a local connection and shares
+// the server's objects; a remote client connects through the active transport, counts as connected once the server
+// accepts it, follows the server's scene, makes its copies of the spawned objects (registered prefabs by asset id,
+// scene objects by scene id), applies their state and runs the RPCs that arrive. Keeps the registered prefabs, the
+// objects this client sees by netId, and the local player.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +15,10 @@ namespace Mirror
         enum ConnectState { None, Connecting, Connected, Disconnected }
         static ConnectState state;
         internal static Transport transport;
+        static readonly Dictionary<Guid, GameObject> prefabsById = new Dictionary<Guid, GameObject>();
+        // Objects of a spawn batch (ObjectSpawnStarted to ObjectSpawnFinished) start together at its end.
+        static List<NetworkIdentity> batch;
+        static float nextPing;
 
         public static NetworkConnection connection { get; private set; }
         public static NetworkIdentity localPlayer { get; internal set; }
@@ -20,26 +26,15 @@ namespace Mirror
         public static bool active => state == ConnectState.Connecting || state == ConnectState.Connected;
         public static bool isConnected => state == ConnectState.Connected;
         public static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
-        public static readonly HashSet<GameObject> prefabs = new HashSet<GameObject>();
 
-        public static void RegisterPrefab(GameObject prefab)
-        {
-            if (prefab == null) { Debug.LogError("Could not register prefab because it was null"); return; }
-            if (prefab.GetComponent<NetworkIdentity>() == null)
-            {
-                Debug.LogError($"Could not register '{prefab.name}' since it contains no NetworkIdentity component");
-                return;
-            }
-            prefabs.Add(prefab);
-        }
+        public static void RegisterPrefab(GameObject prefab) => prefabsById[prefab.GetComponent<NetworkIdentity>().assetId] = prefab;
 
         // ---- connecting ----
         public static void Connect(string address)
         {
             transport = Transport.activeTransport;
-            if (transport == null) { Debug.LogError("NetworkClient.Connect: no active Transport"); return; }
             transport.OnClientConnected = null;
-            transport.OnClientDataReceived = OnTransportData;
+            transport.OnClientDataReceived = (data, channel) => OnData(data);
             transport.OnClientDisconnected = OnTransportDisconnected;
             state = ConnectState.Connecting;
             connection = new NetworkConnectionToServer();
@@ -60,27 +55,102 @@ namespace Mirror
         // The server side of the host's local connection: OnServerConnect runs for it.
         internal static void ConnectLocalServer() => NetworkServer.OnConnected(NetworkServer.localConnection);
 
-        internal static void NetworkEarlyUpdate()
+        internal static void NetworkUpdate()
         {
-            if (active) transport?.ClientEarlyUpdate();
+            if (!active) return;
+            if (NetworkServer.localConnection != null) NetworkServer.localConnection.Drain(OnData);
+            else transport?.ClientEarlyUpdate();
+            // A remote client pings the server every two seconds, as Mirror does to measure the round trip.
+            if (isConnected && connection is NetworkConnectionToServer && !(connection is LocalConnectionToServer) && Time.unscaledTime >= nextPing)
+            {
+                nextPing = Time.unscaledTime + 2;
+                connection.Send(new NetworkPingMessage { clientTime = Time.unscaledTime });
+            }
         }
 
-        static void OnTransportData(ArraySegment<byte> data, int channelId)
+        static void OnData(ArraySegment<byte> data)
         {
             object message;
             try { message = MessagePacking.Unpack(data); }
             catch (Exception e)
             {
-                Debug.LogWarning($"NetworkClient: invalid message from the server: {e.Message}");
+                Debug.LogWarning($"Unreadable message from the server: {e.Message}");
                 return;
             }
-            if (message is AcceptMessage)
+            switch (message)
             {
-                if (state != ConnectState.Connecting) return;
-                state = ConnectState.Connected;
-                if (NetworkManager.singleton != null) NetworkManager.singleton.OnClientConnectInternal();
+                case AcceptMessage _:
+                    if (state != ConnectState.Connecting) return;
+                    state = ConnectState.Connected;
+                    NetworkManager.singleton.OnClientConnectInternal();
+                    break;
+                case SceneMessage scene:
+                    NetworkManager.singleton.OnClientSceneInternal(scene);
+                    break;
+                case NotReadyMessage _:
+                    ready = false;
+                    connection.isReady = false;
+                    break;
+                case RpcMessage rpc:
+                    RemoteCalls.RemoteProcedureCalls.OnRpc(rpc);
+                    break;
+                case ObjectSpawnStartedMessage _:
+                    batch = new List<NetworkIdentity>();
+                    break;
+                case SpawnMessage spawn:
+                    OnSpawn(spawn);
+                    break;
+                case ObjectSpawnFinishedMessage _:
+                    List<NetworkIdentity> started = batch ?? new List<NetworkIdentity>();
+                    batch = null;
+                    foreach (NetworkIdentity identity in started.OrderBy(i => i.netId)) if (identity != null) identity.ClientStart();
+                    break;
+                case ObjectDestroyMessage destroy:
+                    Unspawn(destroy.netId, true);
+                    break;
+                case ObjectHideMessage hide:
+                    Unspawn(hide.netId, false);
+                    break;
+                case EntityStateMessage entity:
+                    if (spawned.TryGetValue(entity.netId, out NetworkIdentity target) && target != null) target.ApplyState(entity.payload);
+                    break;
+                // NetworkPongMessage: Mirror measures the round trip with it; nothing in the game reads that.
             }
-            else if (message != null) OnMessage(message);
+        }
+
+        // The server's object: the copy this client already has, a scene object by its scene id, or a new instance
+        // of the registered prefab.
+        static void OnSpawn(SpawnMessage message)
+        {
+            if (!spawned.TryGetValue(message.netId, out NetworkIdentity identity) || identity == null)
+            {
+                if (message.sceneId != 0)
+                {
+                    identity = Engine.Find<NetworkIdentity>(true).FirstOrDefault(i => i.sceneId == message.sceneId && !i.isClient);
+                    if (identity == null) return;
+                    identity.gameObject.SetActive(true);
+                }
+                else if (prefabsById.TryGetValue(message.assetId, out GameObject prefab))
+                    identity = UnityEngine.Object.Instantiate(prefab, message.position, message.rotation).GetComponent<NetworkIdentity>();
+                else
+                {
+                    Debug.LogWarning($"No registered prefab for the object {message.netId} the server spawned");
+                    return;
+                }
+                identity.transform.SetPositionAndRotation(message.position, message.rotation);
+                identity.transform.localScale = message.scale;
+            }
+            identity.ClientSpawn(message);
+            if (batch != null) batch.Add(identity);
+            else identity.ClientStart();
+        }
+
+        static void Unspawn(uint netId, bool destroy)
+        {
+            if (!spawned.TryGetValue(netId, out NetworkIdentity identity) || identity == null) return;
+            identity.ClientUnspawn();
+            if (destroy || identity.sceneId == 0) UnityEngine.Object.Destroy(identity.gameObject);
+            else identity.gameObject.SetActive(false);
         }
 
         static void OnTransportDisconnected()
@@ -89,28 +159,12 @@ namespace Mirror
             if (state == ConnectState.Disconnected || state == ConnectState.None) return;
             state = ConnectState.Disconnected;
             ready = false;
-            if (NetworkManager.singleton != null) NetworkManager.singleton.OnClientDisconnectInternal();
-        }
-
-        internal static void OnMessage(object message)
-        {
-            switch (message)
-            {
-                case SceneMessage scene:
-                    if (NetworkManager.singleton != null) NetworkManager.singleton.OnClientSceneInternal(scene);
-                    break;
-                case NotReadyMessage _:
-                    ready = false;
-                    if (connection != null) connection.isReady = false;
-                    break;
-            }
+            NetworkManager.singleton.OnClientDisconnectInternal();
         }
 
         // ---- ready and player ----
         public static bool Ready()
         {
-            if (ready) { Debug.LogError("NetworkClient is already ready. It shouldn't be called twice."); return false; }
-            if (connection == null) { Debug.LogError("Ready() called with invalid connection object: conn=null"); return false; }
             ready = true;
             connection.isReady = true;
             connection.Send(new ReadyMessage());
@@ -119,13 +173,6 @@ namespace Mirror
 
         public static bool AddPlayer()
         {
-            if (connection == null) { Debug.LogError("AddPlayer requires a valid NetworkClient.connection."); return false; }
-            if (!ready) { Debug.LogError("AddPlayer requires a ready NetworkClient."); return false; }
-            if (connection.identity != null)
-            {
-                Debug.LogError("NetworkClient.AddPlayer: a PlayerController was already added. Did you call AddPlayer twice?");
-                return false;
-            }
             connection.Send(new AddPlayerMessage());
             return true;
         }
@@ -140,10 +187,15 @@ namespace Mirror
             else connection?.Disconnect();
         }
 
+        // A remote client's copies of the server's objects go: prefab instances are destroyed.
         public static void Shutdown()
         {
             foreach (NetworkIdentity identity in spawned.Values.ToList())
-                if (identity != null) identity.ClientUnspawn();
+            {
+                if (identity == null) continue;
+                identity.ClientUnspawn();
+                if (!NetworkServer.active && identity.sceneId == 0) UnityEngine.Object.Destroy(identity.gameObject);
+            }
             spawned.Clear();
             if (transport != null)
             {
@@ -151,6 +203,7 @@ namespace Mirror
                 transport.OnClientDisconnected = null;
                 transport = null;
             }
+            batch = null;
             localPlayer = null;
             ready = false;
             connection = null;

@@ -1,6 +1,8 @@
 // Stand-in for Mirror networking: the connections. NetworkConnectionToClient is the server's end of a remote client
 // (messages go out through the transport), NetworkConnectionToServer the remote client's end; the Local* pair joins
-// the host's server and local client inside one process and hands messages over directly.
+// the host's server and local client inside one process: what one sends waits in the other's queue until the
+// network update (NetworkManager.LateUpdate) hands it on, as the host's messages do in Mirror.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -13,13 +15,20 @@ namespace Mirror
         public bool isReady;
         public NetworkIdentity identity { get; internal set; }
         public readonly HashSet<NetworkIdentity> clientOwnedObjects = new HashSet<NetworkIdentity>();
+        internal readonly Queue<byte[]> queue = new Queue<byte[]>();
 
         internal NetworkConnection(int connectionId) { this.connectionId = connectionId; }
 
         public abstract void Disconnect();
 
-        public void Send<T>(T message) where T : struct, NetworkMessage => Deliver(message);
-        internal abstract void Deliver<T>(T message) where T : struct, NetworkMessage;
+        public void Send<T>(T message) where T : struct, NetworkMessage => Deliver(MessagePacking.Pack(message));
+        internal abstract void Deliver(ArraySegment<byte> data);
+
+        // The messages queued before this update, handed to the receiving side.
+        internal void Drain(Action<ArraySegment<byte>> receive)
+        {
+            for (int n = queue.Count; n > 0 && queue.Count > 0; n--) receive(new ArraySegment<byte>(queue.Dequeue()));
+        }
 
         internal void DestroyOwnedObjects()
         {
@@ -45,7 +54,7 @@ namespace Mirror
             NetworkServer.transport?.ServerDisconnect(connectionId);
         }
 
-        internal override void Deliver<T>(T message) => NetworkServer.transport?.ServerSend(connectionId, MessagePacking.Pack(message));
+        internal override void Deliver(ArraySegment<byte> data) => NetworkServer.transport?.ServerSend(connectionId, data);
     }
 
     public class LocalConnectionToClient : NetworkConnectionToClient
@@ -62,7 +71,7 @@ namespace Mirror
             NetworkClient.ready = false;
         }
 
-        internal override void Deliver<T>(T message) => NetworkClient.OnMessage(message);
+        internal override void Deliver(ArraySegment<byte> data) => queue.Enqueue(data.ToArray());
     }
 
     public class NetworkConnectionToServer : NetworkConnection
@@ -76,7 +85,7 @@ namespace Mirror
             NetworkClient.transport?.ClientDisconnect();
         }
 
-        internal override void Deliver<T>(T message) => NetworkClient.transport?.ClientSend(MessagePacking.Pack(message));
+        internal override void Deliver(ArraySegment<byte> data) => NetworkClient.transport?.ClientSend(data);
     }
 
     public class LocalConnectionToServer : NetworkConnectionToServer
@@ -85,6 +94,6 @@ namespace Mirror
 
         public override void Disconnect() => connectionToClient.Disconnect();
 
-        internal override void Deliver<T>(T message) => NetworkServer.OnMessage(connectionToClient, message);
+        internal override void Deliver(ArraySegment<byte> data) => queue.Enqueue(data.ToArray());
     }
 }

@@ -3,7 +3,7 @@
 // onlineScene if it is not active (ServerChangeScene), and once it is loaded spawns the scene's networked objects,
 // connects the host's client (OnServerConnect, OnStartClient, OnClientConnect: ready and add player) and calls
 // OnServerSceneChanged. Later scene changes run OnServerSceneChanged, OnClientSceneChanged and, as the client
-// readies, OnServerReady. Its LateUpdate drains the transport's events on the main thread.
+// readies, OnServerReady. The network update at the start of each frame handles what arrived, on the main thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,11 +47,12 @@ namespace Mirror
 
         public virtual void Start() { }
 
-        public virtual void LateUpdate()
+        // Mirror runs its network update early in every frame, before the scripts' Start and Update (it adds itself
+        // to the engine's player loop): what arrived is handled, then the changed state goes out.
+        static void NetworkEarlyUpdate()
         {
-            if (singleton != this) return;
-            NetworkServer.NetworkEarlyUpdate();
-            NetworkClient.NetworkEarlyUpdate();
+            NetworkServer.NetworkUpdate();
+            NetworkClient.NetworkUpdate();
         }
 
         void OnDestroy() => SceneManager.sceneLoaded -= OnSceneLoaded;
@@ -72,7 +73,7 @@ namespace Mirror
             {
                 if (singleton != null)
                 {
-                    Debug.LogWarning("Multiple NetworkManagers detected in the scene. Only one NetworkManager can exist at a time. The duplicate NetworkManager will be destroyed.");
+                    Debug.LogWarning("A network manager is already running; this second one is removed.");
                     Destroy(gameObject);
                     return false;
                 }
@@ -88,6 +89,7 @@ namespace Mirror
         [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
         internal static void ResetStatics()
         {
+            Engine.EarlyUpdate = NetworkEarlyUpdate;
             NetworkClient.Disconnect();
             NetworkClient.Shutdown();
             NetworkServer.Shutdown();
@@ -103,7 +105,6 @@ namespace Mirror
         // ---- starting and stopping ----
         public void StartHost()
         {
-            if (NetworkServer.active || NetworkClient.active) { Debug.LogWarning("Server or Client already started."); return; }
             mode = NetworkManagerMode.Host;
             InitializeSingleton();
             NetworkServer.Listen(maxConnections);
@@ -130,10 +131,8 @@ namespace Mirror
 
         public void StartClient()
         {
-            if (NetworkClient.active) { Debug.LogWarning("Client already started."); return; }
             mode = NetworkManagerMode.ClientOnly;
             InitializeSingleton();
-            if (string.IsNullOrEmpty(networkAddress)) { Debug.LogError("Must set the Network Address field in the manager"); return; }
             NetworkClient.Connect(networkAddress);
             OnStartClient();
         }
@@ -169,7 +168,6 @@ namespace Mirror
         // ---- scenes ----
         public virtual void ServerChangeScene(string newSceneName)
         {
-            if (string.IsNullOrEmpty(newSceneName)) { Debug.LogError("ServerChangeScene empty scene name"); return; }
             NetworkServer.SetAllClientsNotReady();
             networkSceneName = newSceneName;
             loadingSceneName = newSceneName;
@@ -215,9 +213,6 @@ namespace Mirror
 
         void FinishLoadSceneClientOnly()
         {
-            // Mirror keeps a client's scene objects disabled until the server spawns them; nothing is replicated here.
-            foreach (NetworkIdentity identity in FindObjectsOfType<NetworkIdentity>())
-                if (!identity.isClient && identity.gameObject.scene.name != "DontDestroyOnLoad") identity.gameObject.SetActive(false);
             if (clientReadyConnection != null)
             {
                 clientLoadedScene = true;
@@ -244,9 +239,7 @@ namespace Mirror
 
         internal void OnServerAddPlayerInternal(NetworkConnectionToClient conn)
         {
-            if (autoCreatePlayer && playerPrefab == null) { Debug.LogError("The PlayerPrefab is empty on the NetworkManager. Please setup a PlayerPrefab object."); return; }
-            if (autoCreatePlayer && playerPrefab.GetComponent<NetworkIdentity>() == null) { Debug.LogError("The PlayerPrefab does not have a NetworkIdentity. Please add a NetworkIdentity to the player prefab."); return; }
-            if (conn.identity != null) { Debug.LogError("There is already a player for this connection."); return; }
+            if (conn.identity != null) { Debug.LogWarning($"{conn} asked for a second player; it has one."); return; }
             OnServerAddPlayer(conn);
         }
 

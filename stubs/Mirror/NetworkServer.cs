@@ -1,6 +1,7 @@
 // Stand-in for Mirror networking: the server. Listens on the active transport, keeps the connections (the host's
-// local one has id 0) and the spawned objects by netId, spawns and destroys objects, makes players, and hands
-// transport events (drained on the main thread by the NetworkManager) to the NetworkManager's callbacks.
+// local one has id 0) and the spawned objects by netId, spawns and destroys objects on every ready client, makes
+// players, runs the commands that arrive and hands transport events (drained on the main thread by the
+// NetworkManager) to the NetworkManager's callbacks. Each update it also sends the changed [SyncVar] state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,14 +27,10 @@ namespace Mirror
         {
             maxConnections = maxConns;
             transport = Transport.activeTransport;
-            if (transport == null) Debug.LogError("NetworkServer.Listen: no active Transport");
-            else
-            {
-                transport.OnServerConnected = OnTransportConnected;
-                transport.OnServerDataReceived = OnTransportData;
-                transport.OnServerDisconnected = OnTransportDisconnected;
-                transport.ServerStart();
-            }
+            transport.OnServerConnected = OnTransportConnected;
+            transport.OnServerDataReceived = OnTransportData;
+            transport.OnServerDisconnected = OnTransportDisconnected;
+            transport.ServerStart();
             active = true;
         }
 
@@ -50,8 +47,8 @@ namespace Mirror
             foreach (NetworkIdentity identity in spawned.Values.ToList())
             {
                 if (identity == null) continue;
-                bool sceneObject = identity.sceneObject;
-                identity.ServerUnspawn();
+                bool sceneObject = identity.sceneId != 0;
+                identity.ServerUnspawn(!sceneObject);
                 if (!sceneObject) UnityEngine.Object.Destroy(identity.gameObject);
             }
             spawned.Clear();
@@ -61,9 +58,14 @@ namespace Mirror
             nextNetId = 1;
         }
 
-        internal static void NetworkEarlyUpdate()
+        internal static void NetworkUpdate()
         {
-            if (active) transport?.ServerEarlyUpdate();
+            if (!active) return;
+            transport?.ServerEarlyUpdate();
+            if (localConnection is LocalConnectionToClient local)
+                local.connectionToServer.Drain(data => OnData(local, data));
+            foreach (NetworkIdentity identity in spawned.Values.ToList())
+                if (identity != null) identity.SendState();
         }
 
         // ---- connections ----
@@ -85,7 +87,7 @@ namespace Mirror
 
         static void OnTransportConnected(int connectionId)
         {
-            if (connectionId == NetworkConnection.LocalConnectionId || connections.ContainsKey(connectionId) || connections.Count >= maxConnections)
+            if (connections.Count >= maxConnections)
             {
                 transport.ServerDisconnect(connectionId);
                 return;
@@ -95,38 +97,41 @@ namespace Mirror
 
         static void OnTransportData(int connectionId, ArraySegment<byte> data, int channelId)
         {
-            if (!connections.TryGetValue(connectionId, out NetworkConnectionToClient conn)) return;
+            if (connections.TryGetValue(connectionId, out NetworkConnectionToClient conn)) OnData(conn, data);
+        }
+
+        static void OnData(NetworkConnectionToClient conn, ArraySegment<byte> data)
+        {
             object message;
             try { message = MessagePacking.Unpack(data); }
             catch (Exception e)
             {
-                Debug.LogWarning($"NetworkServer: invalid message from {conn}, disconnecting: {e.Message}");
+                Debug.LogWarning($"Unreadable message from {conn}, which is disconnected: {e.Message}");
                 conn.Disconnect();
                 return;
             }
-            if (message != null) OnMessage(conn, message);
+            switch (message)
+            {
+                case ReadyMessage _:
+                    NetworkManager.singleton.OnServerReadyInternal(conn);
+                    break;
+                case AddPlayerMessage _:
+                    NetworkManager.singleton.OnServerAddPlayerInternal(conn);
+                    break;
+                case CommandMessage command:
+                    RemoteCalls.RemoteProcedureCalls.OnCommand(conn, command);
+                    break;
+                case NetworkPingMessage ping:
+                    conn.Send(new NetworkPongMessage { clientTime = ping.clientTime, serverTime = Time.unscaledTime });
+                    break;
+            }
         }
 
         static void OnTransportDisconnected(int connectionId)
         {
             if (!connections.TryGetValue(connectionId, out NetworkConnectionToClient conn)) return;
             connections.Remove(connectionId);
-            if (NetworkManager.singleton != null) NetworkManager.singleton.OnServerDisconnectInternal(conn);
-            else DestroyPlayerForConnection(conn);
-        }
-
-        internal static void OnMessage(NetworkConnectionToClient conn, object message)
-        {
-            switch (message)
-            {
-                case ReadyMessage _:
-                    if (NetworkManager.singleton != null) NetworkManager.singleton.OnServerReadyInternal(conn);
-                    else SetClientReady(conn);
-                    break;
-                case AddPlayerMessage _:
-                    if (NetworkManager.singleton != null) NetworkManager.singleton.OnServerAddPlayerInternal(conn);
-                    break;
-            }
+            NetworkManager.singleton.OnServerDisconnectInternal(conn);
         }
 
         public static void SendToAll<T>(T message) where T : struct, NetworkMessage
@@ -134,21 +139,34 @@ namespace Mirror
             foreach (NetworkConnectionToClient conn in connections.Values.ToList()) conn.Send(message);
         }
 
+        // A ready client sees every spawned object: the host's client at once, a remote one through a batch of
+        // SpawnMessages.
         public static void SetClientReady(NetworkConnection conn)
         {
             conn.isReady = true;
-            // The host's client sees every spawned object once ready; remote clients get no world replication here.
+            List<NetworkIdentity> all = spawned.OrderBy(kv => kv.Key).Select(kv => kv.Value).Where(i => i != null).ToList();
             if (conn is LocalConnectionToClient)
-                foreach (NetworkIdentity identity in spawned.OrderBy(kv => kv.Key).Select(kv => kv.Value).ToList())
-                    if (identity != null) identity.HostClientSpawn();
+            {
+                foreach (NetworkIdentity identity in all) identity.HostClientSpawn();
+                return;
+            }
+            conn.Send(new ObjectSpawnStartedMessage());
+            foreach (NetworkIdentity identity in all) conn.Send(identity.SpawnMessageFor(conn));
+            conn.Send(new ObjectSpawnFinishedMessage());
         }
 
+        // Before a scene change. The host's client shares this process, so it is set not ready here at once.
         public static void SetAllClientsNotReady()
         {
             foreach (NetworkConnectionToClient conn in connections.Values.ToList())
             {
                 conn.isReady = false;
-                conn.Send(new NotReadyMessage());
+                if (conn is LocalConnectionToClient local)
+                {
+                    local.connectionToServer.isReady = false;
+                    NetworkClient.ready = false;
+                }
+                else conn.Send(new NotReadyMessage());
             }
         }
 
@@ -156,23 +174,13 @@ namespace Mirror
         public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player)
         {
             NetworkIdentity identity = player.GetComponent<NetworkIdentity>();
-            if (identity == null)
-            {
-                Debug.LogWarning($"AddPlayer: playerGameObject has no NetworkIdentity. Please add a NetworkIdentity to {player}");
-                return false;
-            }
-            if (conn.identity != null)
-            {
-                Debug.Log("AddPlayer: player object already exists");
-                return false;
-            }
             conn.identity = identity;
             if (conn is LocalConnectionToClient local)
             {
                 NetworkClient.localPlayer = identity;
                 local.connectionToServer.identity = identity;
             }
-            SetClientReady(conn);
+            if (!conn.isReady) SetClientReady(conn);
             Spawn(player, conn);
             return true;
         }
@@ -188,48 +196,35 @@ namespace Mirror
         {
             if (!active)
             {
-                Debug.LogError($"SpawnObject for {obj}, NetworkServer is not active. Cannot spawn objects without an active server.");
+                Debug.LogWarning($"{obj} not spawned: no server is running here");
                 return;
             }
-            if (obj == null) { Debug.LogError("NetworkServer.Spawn: object is null"); return; }
             NetworkIdentity identity = obj.GetComponent<NetworkIdentity>();
-            if (identity == null)
-            {
-                Debug.LogError($"SpawnObject {obj} has no NetworkIdentity. Please add a NetworkIdentity to {obj}");
-                return;
-            }
             if (identity.isServer) return;
             identity.ServerSpawn(ownerConnection as NetworkConnectionToClient);
         }
 
-        // Spawns the scene's networked objects that are not spawned yet (after a scene load, or when hosting starts).
+        // Wakes and spawns the scene's networked objects that are not spawned yet (after a scene load, or when
+        // hosting starts).
         public static bool SpawnObjects()
         {
             if (!active) return false;
-            foreach (NetworkIdentity identity in UnityEngine.Object.FindObjectsOfType<NetworkIdentity>())
-            {
-                if (identity.isServer || identity.gameObject.scene.name == "DontDestroyOnLoad") continue;
-                identity.sceneObject = true;
-                Spawn(identity.gameObject);
-            }
+            List<NetworkIdentity> sceneObjects = Engine.Find<NetworkIdentity>(true).Where(i => i.sceneId != 0 && !i.isServer).ToList();
+            foreach (NetworkIdentity identity in sceneObjects) identity.gameObject.SetActive(true);
+            foreach (NetworkIdentity identity in sceneObjects)
+                if (identity != null) Spawn(identity.gameObject);
             return true;
         }
 
         public static void Destroy(GameObject obj)
         {
-            if (obj == null) { Debug.Log("NetworkServer.Destroy(): object is null"); return; }
-            NetworkIdentity identity = obj.GetComponent<NetworkIdentity>();
-            if (identity == null) { Debug.LogError($"GameObject {obj.name} doesn't have NetworkIdentity."); return; }
-            identity.ServerUnspawn();
+            obj.GetComponent<NetworkIdentity>().ServerUnspawn(true);
             UnityEngine.Object.Destroy(obj);
         }
 
         public static void UnSpawn(GameObject obj)
         {
-            if (obj == null) { Debug.Log("NetworkServer.Unspawn(): object is null"); return; }
-            NetworkIdentity identity = obj.GetComponent<NetworkIdentity>();
-            if (identity == null) { Debug.LogError($"GameObject {obj.name} doesn't have NetworkIdentity."); return; }
-            identity.ServerUnspawn();
+            if (obj != null) obj.GetComponent<NetworkIdentity>().ServerUnspawn(false);
         }
     }
 }

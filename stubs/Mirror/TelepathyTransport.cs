@@ -49,7 +49,6 @@ namespace Mirror
             try
             {
                 listener = new TcpListener(IPAddress.Loopback, Port);
-                listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 listener.Start();
             }
             catch (Exception e)

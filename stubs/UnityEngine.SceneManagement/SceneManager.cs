@@ -54,7 +54,7 @@ namespace UnityEngine.SceneManagement
             Resources.UnloadUnusedAssets();
             active = new Scene(name);
             Engine.BeginDefer();
-            try { builders[name](); }
+            try { builders[name](); Mirror.NetworkIdentity.PrepareSceneObjects(active); }
             finally { Engine.EndDefer(); }
             Debug.Log($"Scene loaded: {name}");
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);

@@ -204,6 +204,7 @@ namespace UnityEngine
             RunPendingDestroys();
             SceneManager.ProcessPendingLoad();
             Time.BeginFrame();
+            EarlyUpdate?.Invoke();
 
             foreach (MonoBehaviour mb in Running())
                 if (!mb.started && Object.Alive(mb) && mb.isActiveAndEnabled) { mb.started = true; CallMessage(mb, "Start"); }
@@ -233,6 +234,8 @@ namespace UnityEngine
         }
 
         internal static Action<float> PhysicsStep;
+        // Run at the start of each frame, after a scene load and before Start (the network update).
+        internal static Action EarlyUpdate;
 
         static void RunInvokes()
         {

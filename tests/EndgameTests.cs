@@ -61,18 +61,8 @@ public class EndgameTests : GameTest
     [Fact]
     public void TwoPlayersPlayAsABandAndTheirStarsAreKeptForTwo()
     {
-        Start();
-        Run("click Main Menu/Host Button", "wait 1");
-        var start = new ProcessStartInfo("dotnet", $"\"{typeof(Example.GameHost).Assembly.Location}\" join localhost")
-        { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-        start.Environment["GAME_DATA_PATH"] = DataPath + "-joiner";
-        var joiner = Process.Start(start);
-        try
+        using (OtherCopy joiner = HostLevelWithJoiner())
         {
-            joiner.BeginOutputReadLine();
-            var clock = Stopwatch.StartNew();
-            while (GameNetworkManager.instance.RoomPlayers.Count < 2 && clock.Elapsed.TotalSeconds < 20) { Run(""); Thread.Sleep(15); }
-            Run("wait 1", "click Lobby/Canvas/Start Button", "wait 2");
             Shortcut("RightShift");
             Game.points = 460;
             Shortcut("L");
@@ -81,14 +71,19 @@ public class EndgameTests : GameTest
             Assert.All(Stars, s => Assert.True(s.fillImage.enabled));
             var saved = SaveSystem.Load<ProgressionData>("ProgressionData");
             Assert.Equal((0, 3), (saved.GetLevelProgressionStars(1, 1), saved.GetLevelProgressionStars(1, 2)));
+            // The joiner sees the results too; only the host can take everyone back.
+            joiner.Send("click Result Menu/Panel/Return Button", "screen");
+            Assert.True(joiner.Shows("Result Menu/Panel/Return Button/Text: Waiting on host"), joiner.Output);
+            Assert.Contains("Result Menu/Panel/Return Button is not interactable", joiner.Recent);
+            Assert.Contains("Result Menu/Panel/Difficulty: Band", joiner.Recent);
+
             Run("click Result Menu/Panel/Return Button", "wait 3");
             Assert.Equal("<b>Duo</b> (2 Players) 3/3 Stars", Text("Lobby/Canvas/Difficulty"));
-        }
-        finally
-        {
-            joiner.Kill();
-            joiner.WaitForExit();
-            if (Directory.Exists(DataPath + "-joiner")) Directory.Delete(DataPath + "-joiner", true);
+            joiner.Send("screen");
+            Assert.True(joiner.Shows("Lobby/Canvas/Players/Player 2: Joey"), joiner.Output);
+            Assert.Contains("Lobby/Canvas/Players/Player 1: DefaultPlayerName", joiner.Recent);
+            Assert.Equal(2, GameNetworkManager.instance.RoomPlayers.Count);
+            Assert.DoesNotContain("second player", Output);
         }
     }
 
@@ -183,6 +178,44 @@ public class EndgameTests : GameTest
         Shortcut("L"); // the faint is this round's gain: the clumsiest player's award
         Run("wait 2");
         Assert.Equal("1 Faints", Text("Result Menu/Panel/Awards/Faints/Count"));
+    }
+
+    [Fact]
+    public void AJoinerWhoFaintsIsSeenAsARagdollAndStandsAgain()
+    {
+        using (OtherCopy joiner = HostLevelWithJoiner())
+        {
+            Transform other = GameNetworkManager.instance.RoomPlayers[1].transform;
+            joiner.Send("move 0 -1 0.4", "move -1 0 1.8");
+            Assert.True(RunUntil(() => Active("Ragdoll(Clone)"), 12), joiner.Output);
+            Assert.Contains("Joey Fainted!", Text("Popup Notification/Text"));
+            Assert.True(RunUntil(() => !Active("Ragdoll(Clone)") && Vector3.Distance(other.position, Game.SpawnLocations[1].position) < 0.1f, 12), joiner.Output);
+        }
+    }
+
+    // J27: a joiner that stops answering pauses the host's game until it answers again; a host that stops answering
+    // pauses the joiner's.
+    [Fact]
+    public void TheGamePausesWhileTheOtherCopyStopsAnswering()
+    {
+        using (OtherCopy joiner = HostLevelWithJoiner())
+        {
+            NetworkIdentity other = GameNetworkManager.instance.RoomPlayers[1].netIdentity;
+            Assert.True(RunUntil(() => Room.clients.ContainsKey(other)), joiner.Output);
+            Run("wait 1");
+            Assert.False(Game.GamePaused); // the joiner answers each ping
+            joiner.Signal("STOP");
+            Assert.True(RunUntil(() => Game.GamePaused, 5));
+            Assert.Contains("PAUSE THE GAME", Output);
+            Assert.StartsWith("Waiting for Joey to reconnect...", Text("HUD/Disconnect Page/Text"));
+            Assert.Equal(0f, Time.timeScale);
+            joiner.Signal("CONT");
+            Assert.True(RunUntil(() => !Game.GamePaused && Time.timeScale == 1f, 10));
+
+            joiner.Send("wait 1.5", "screen");
+            Thread.Sleep(2500); // this copy, the host, runs no frames meanwhile
+            Assert.True(joiner.Shows("HUD/Disconnect Page/Text: Waiting to reconnect..."), joiner.Output);
+        }
     }
 
     [Fact]

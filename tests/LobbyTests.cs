@@ -1,9 +1,9 @@
-// J4 Host, J5 Join, J6 Choose level, J7 Start a level, J8 Play a level directly, J28 Leaving.
+// J4 Host, J5 Join, J6 Choose level, J7 Start a level, J8 Play a level directly, J28 Leaving: with a second copy of
+// the game joined over TCP where more than one player takes part.
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using Example;
 using Mirror;
@@ -21,51 +21,6 @@ public class LobbyTests : GameTest
     {
         Start();
         Run("click Main Menu/Host Button", "wait 0.5");
-    }
-
-    // Runs frames in real time (the other copy of the game runs beside this one) until the condition holds.
-    static bool RunUntil(Func<bool> condition, float seconds = 20)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
-            GameHost.Frame();
-            Thread.Sleep(15);
-        }
-        return true;
-    }
-
-    // A second copy of the game started with "join <address>", in a data folder of its own.
-    sealed class Joiner : IDisposable
-    {
-        readonly Process process;
-        readonly StringBuilder output = new StringBuilder();
-        public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-join-" + Guid.NewGuid().ToString("N"));
-        public string Output { get { lock (output) return output.ToString(); } }
-
-        public Joiner(string address)
-        {
-            var start = new ProcessStartInfo("dotnet", $"\"{typeof(GameHost).Assembly.Location}\" join {address}")
-            { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-            start.Environment["GAME_DATA_PATH"] = DataPath;
-            process = Process.Start(start);
-            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            process.BeginOutputReadLine();
-        }
-
-        public void Quit()
-        {
-            process.StandardInput.WriteLine("quit");
-            process.WaitForExit(20000);
-        }
-
-        public void Dispose()
-        {
-            if (!process.HasExited) process.Kill();
-            process.WaitForExit();
-            if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
-        }
     }
 
     [Fact]
@@ -96,13 +51,21 @@ public class LobbyTests : GameTest
     public void ASecondCopyJoinsByLocalhostAndLeavesAgain()
     {
         Host();
-        using (var joiner = new Joiner("localhost"))
+        using (var joiner = new OtherCopy("Joey", "join localhost"))
         {
             Assert.True(RunUntil(() => Manager.RoomPlayers.Count == 2), joiner.Output);
             Assert.Equal("<b>Duo</b> (2 Players) 0/3 Stars", Difficulty);
-            Assert.True(RunUntil(() => joiner.Output.Contains("Scene loaded: Lobby")), joiner.Output);
+            Assert.True(RunUntil(() => Find<TMP_Text>("Lobby/Canvas/Players/Player 2").text == "Joey"), joiner.Output);
             Assert.Contains("IP:127.0.0.1", joiner.Output);
             Assert.Contains("\"LastIPv4Used\":\"localhost\"", File.ReadAllText(Path.Combine(joiner.DataPath, "Saves", "PlayerPreferences.txt")));
+
+            // The leader's pick reaches the joiner, whose lobby lists both saved names.
+            Run("click Lobby/Canvas/Levels/Level 1");
+            joiner.Send("wait 0.5", "screen");
+            Assert.True(joiner.Shows("Lobby/Canvas/Difficulty: <b>Duo</b> (2 Players) 0/3 Stars"), joiner.Output);
+            Assert.Contains("Lobby/Canvas/Players/Player 1: DefaultPlayerName", joiner.Recent);
+            Assert.Contains("Lobby/Canvas/Players/Player 2: Joey", joiner.Recent);
+            Assert.Contains("Lobby/Canvas/Lobby Name: DefaultPlayerName's Lobby", joiner.Recent);
 
             joiner.Quit();
             Assert.True(RunUntil(() => Manager.RoomPlayers.Count == 1));
@@ -116,7 +79,7 @@ public class LobbyTests : GameTest
     {
         Host();
         Manager.maxConnections = 1;
-        using (var joiner = new Joiner("127.0.0.1"))
+        using (var joiner = new OtherCopy("Joey", "join 127.0.0.1"))
         {
             Assert.True(RunUntil(() => joiner.Output.Contains("Client Disconnected")), joiner.Output);
             Assert.DoesNotContain("Client Connected\n", joiner.Output.Replace("\r", ""));
@@ -124,7 +87,7 @@ public class LobbyTests : GameTest
         }
         Manager.maxConnections = 4;
         Run("click Lobby/Canvas/Start Button", "wait 1");
-        using (var joiner = new Joiner("127.0.0.1"))
+        using (var joiner = new OtherCopy("Joey", "join 127.0.0.1"))
         {
             Assert.True(RunUntil(() => joiner.Output.Contains("Client Disconnected")), joiner.Output);
             Assert.Single(Manager.RoomPlayers);
@@ -135,7 +98,7 @@ public class LobbyTests : GameTest
     public void AJoinerWhoseHostQuitsGoesBackToTheMenu()
     {
         Host();
-        using (var joiner = new Joiner("localhost"))
+        using (var joiner = new OtherCopy("Joey", "join localhost"))
         {
             Assert.True(RunUntil(() => joiner.Output.Contains("Scene loaded: Lobby")), joiner.Output);
             GameHost.Stop();
@@ -175,6 +138,54 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
+    public void BothCopiesLoadTheLevelAndTheJoinerPlaysInIt()
+    {
+        using (OtherCopy joiner = HostLevelWithJoiner())
+        {
+            Transform other = Manager.RoomPlayers[1].transform;
+            Assert.Equal(new Vector3(-2.25f, 0, 0), NetworkClient.localPlayer.transform.position);
+            Assert.Equal(new Vector3(-0.75f, 0, 0), other.position);
+            joiner.Send("wait 0.5", "screen");
+            Assert.True(joiner.Shows("HUD/Time: 5:00"), joiner.Output);
+            Assert.DoesNotContain("Loading", joiner.Recent);
+            Assert.Throws<ArgumentException>(() => Find("HUD/Loading Page"));
+
+            joiner.Send("aim Open Sign", "input Interact");
+            Assert.True(RunUntil(() => GameManager.instance.GameStarted), joiner.Output);
+            joiner.Send("screen");
+            Assert.True(joiner.Shows("Popup Notification/Text: Shop Opened!"), joiner.Output);
+
+            joiner.Send("move 1 0 0.6", "aim Iron Ore Box", "input Interact");
+            Assert.True(RunUntil(() => other.position.x > 0), joiner.Output);
+            PlayerControl control = other.GetComponent<PlayerControl>();
+            Assert.True(RunUntil(() => control.HoldObject != null), joiner.Output);
+            Assert.NotNull(control.HoldObject.GetComponent<Ore>());
+            Assert.Same(Manager.RoomPlayers[1].connectionToClient, control.HoldObject.GetComponent<NetworkIdentity>().connectionToClient);
+        }
+    }
+
+    [Fact]
+    public void AJoinerLeavingMidLevelIsDroppedAndItsOreReturnsToTheServer()
+    {
+        using (OtherCopy joiner = HostLevelWithJoiner())
+        {
+            PlayerControl control = Manager.RoomPlayers[1].GetComponent<PlayerControl>();
+            Run("aim Open Sign", "input Interact");
+            Assert.True(RunUntil(() => GameManager.instance.GameStarted));
+            joiner.Send("move 1 0 0.6", "aim Iron Ore Box", "input Interact");
+            Assert.True(RunUntil(() => control.HoldObject != null && control.HoldObject.GetComponent<NetworkIdentity>().connectionToClient != null), joiner.Output);
+            NetworkIdentity ore = control.HoldObject.GetComponent<NetworkIdentity>();
+
+            joiner.Quit();
+            Assert.True(RunUntil(() => Manager.RoomPlayers.Count == 1));
+            Assert.True(control == null);
+            Assert.True(ore != null && ore.isServer);
+            Assert.Null(ore.connectionToClient);
+            Assert.Contains("Disconnect", Output);
+        }
+    }
+
+    [Fact]
     public void ALevelPlayedDirectlyHostsItself()
     {
         Start("Level 1");
@@ -183,6 +194,8 @@ public class LobbyTests : GameTest
         Assert.True(Manager.AutoHostInEditor && Manager.InGame);
         Assert.Equal("Level 1", Manager.onlineScene);
         Assert.NotNull(NetworkClient.localPlayer);
+        Assert.Equal(Find("Game Manager/Spawn 1").transform.position, NetworkClient.localPlayer.transform.position);
+        Assert.DoesNotContain("Exception", Output);
         Manager.ServerChangeScene("Level 1");
         Run("wait 0.5");
         Assert.Single(UnityEngine.Object.FindObjectsOfType<GameNetworkManager>());

@@ -23,9 +23,7 @@ namespace Mirror
         public virtual void OnStopServer() { }
         public virtual void OnStartClient() { }
         public virtual void OnStopClient() { }
-        public virtual void OnStartLocalPlayer() { }
         public virtual void OnStartAuthority() { }
-        public virtual void OnStopAuthority() { }
 
         public struct NetworkBehaviourSyncVar
         {

@@ -123,7 +123,6 @@ namespace Mirror
             if (now == notifiedAuthority) return;
             notifiedAuthority = now;
             if (now) Each(b => b.OnStartAuthority());
-            else Each(b => b.OnStopAuthority());
         }
 
         // ---- server ----
@@ -264,14 +263,13 @@ namespace Mirror
             ApplyState(message.payload);
         }
 
-        // Authority, OnStartClient, then OnStartLocalPlayer; for an object already started only the authority change.
+        // Authority, then OnStartClient; for an object already started only the authority change.
         internal void ClientStart()
         {
             if (clientStarted) { NotifyAuthority(); return; }
             clientStarted = true;
             NotifyAuthority();
             Each(b => b.OnStartClient());
-            if (isLocalPlayer) Each(b => b.OnStartLocalPlayer());
         }
 
         internal void ClientUnspawn()

@@ -31,7 +31,6 @@ namespace Mirror
         public static string networkSceneName { get; protected set; } = "";
         public NetworkManagerMode mode { get; private set; }
         public int numPlayers => NetworkServer.connections.Count(kv => kv.Value.identity != null);
-        public bool isNetworkActive => NetworkServer.active || NetworkClient.active;
 
         bool clientLoadedScene, finishStartHostPending, quitting;
         NetworkConnection clientReadyConnection;
@@ -109,7 +108,6 @@ namespace Mirror
             InitializeSingleton();
             NetworkServer.Listen(maxConnections);
             OnStartServer();
-            OnStartHost();
             if (IsServerOnlineSceneChangeNeeded())
             {
                 finishStartHostPending = true;
@@ -268,7 +266,6 @@ namespace Mirror
         // ---- server callbacks ----
         public virtual void OnStartServer() { }
         public virtual void OnStopServer() { }
-        public virtual void OnStartHost() { }
         public virtual void OnServerConnect(NetworkConnection conn) { }
         public virtual void OnServerDisconnect(NetworkConnection conn) => NetworkServer.DestroyPlayerForConnection(conn);
         public virtual void OnServerReady(NetworkConnection conn) => NetworkServer.SetClientReady(conn);

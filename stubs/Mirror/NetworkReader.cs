@@ -24,7 +24,6 @@ namespace Mirror
         public NetworkReader(ArraySegment<byte> segment) { buffer = segment; }
 
         public int Position => position;
-        public int Length => buffer.Count;
         public int Remaining => buffer.Count - position;
 
         public byte ReadByte() => Take(1)[0];
@@ -42,14 +41,14 @@ namespace Mirror
         void Check(int count)
         {
             if (count < 0 || position + count > buffer.Count)
-                throw new EndOfStreamException($"ReadBytes can't read {count} bytes because it would read past the end of the stream. {this}");
+                throw new EndOfStreamException($"the message ends before its {count} more bytes");
         }
 
         public T Read<T>()
         {
             Func<NetworkReader, T> read = Reader<T>.read;
             if (read != null) return read(this);
-            Debug.LogError($"No reader found for {typeof(T)}. Use a type supported by Mirror or define a custom reader");
+            Debug.LogError($"{typeof(T)} has no registered reader");
             return default;
         }
 
@@ -81,8 +80,6 @@ namespace Mirror
             ushort size = reader.ReadUShort();
             if (size == 0) return null;
             int realSize = size - 1;
-            if (realSize >= NetworkWriter.MaxStringLength)
-                throw new EndOfStreamException($"ReadString too long: {realSize}. Limit is: {NetworkWriter.MaxStringLength}");
             return encoding.GetString(reader.Take(realSize));
         }
 
@@ -164,7 +161,6 @@ namespace Mirror
         {
             int length = reader.ReadInt();
             if (length < 0) return null;
-            if (length > reader.Remaining) throw new EndOfStreamException($"Received array that is too large: {length}");
             var result = new T[length];
             for (int i = 0; i < length; i++) result[i] = reader.Read<T>();
             return result;
@@ -174,7 +170,6 @@ namespace Mirror
         {
             int length = reader.ReadInt();
             if (length < 0) return null;
-            if (length > reader.Remaining) throw new EndOfStreamException($"Received list that is too large: {length}");
             var result = new List<T>(length);
             for (int i = 0; i < length; i++) result.Add(reader.Read<T>());
             return result;

@@ -18,23 +18,14 @@ namespace Mirror
 
     public class NetworkWriter
     {
-        public const int MaxStringLength = 1024 * 32;
         byte[] buffer = new byte[1500];
         int position;
 
         public int Position => position;
-        public void Reset() => position = 0;
 
         void EnsureCapacity(int size)
         {
             if (buffer.Length < size) Array.Resize(ref buffer, Math.Max(size, buffer.Length * 2));
-        }
-
-        public byte[] ToArray()
-        {
-            var data = new byte[position];
-            Array.Copy(buffer, data, position);
-            return data;
         }
 
         public ArraySegment<byte> ToArraySegment() => new ArraySegment<byte>(buffer, 0, position);
@@ -63,7 +54,7 @@ namespace Mirror
         public void Write<T>(T value)
         {
             Action<NetworkWriter, T> write = Writer<T>.write;
-            if (write == null) Debug.LogError($"No writer found for {typeof(T)}. Use a type supported by Mirror or define a custom writer");
+            if (write == null) Debug.LogError($"{typeof(T)} has no registered writer");
             else write(this, value);
         }
     }
@@ -92,8 +83,6 @@ namespace Mirror
         {
             if (value == null) { writer.WriteUShort(0); return; }
             byte[] bytes = Encoding.UTF8.GetBytes(value);
-            if (bytes.Length >= NetworkWriter.MaxStringLength)
-                throw new IndexOutOfRangeException($"NetworkWriter.WriteString - Value too long: {bytes.Length} bytes. Limit: {NetworkWriter.MaxStringLength} bytes");
             writer.WriteUShort((ushort)(bytes.Length + 1));
             writer.WriteBytes(bytes, 0, bytes.Length);
         }
@@ -152,7 +141,6 @@ namespace Mirror
         {
             if (value == null) { writer.WriteUInt(0); return; }
             NetworkIdentity identity = value.GetComponent<NetworkIdentity>();
-            if (identity == null) Debug.LogWarning($"NetworkWriter {value} has no NetworkIdentity");
             writer.WriteUInt(identity == null ? 0 : identity.netId);
         }
 

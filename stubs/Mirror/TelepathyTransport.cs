@@ -43,7 +43,6 @@ namespace Mirror
         // ---- server ----
         public override void ServerStart()
         {
-            if (listener != null) { Debug.LogWarning("Telepathy Server: already started"); return; }
             var events = serverEvents = new ConcurrentQueue<Event>();
             var clients = serverClients = new ConcurrentDictionary<int, TcpClient>();
             try
@@ -53,11 +52,11 @@ namespace Mirror
             }
             catch (Exception e)
             {
-                Debug.LogError($"Telepathy Server: could not listen on port {Port}: {e.Message}");
+                Debug.LogError($"LAN server: port {Port} cannot be used ({e.Message})");
                 listener = null;
                 return;
             }
-            Debug.Log($"Telepathy Server: listening on port {Port}");
+            Debug.Log($"LAN server: waiting for players on port {Port}");
             TcpListener l = listener;
             new Thread(() => AcceptLoop(l, events, clients)) { IsBackground = true, Name = "Telepathy server" }.Start();
         }
@@ -126,7 +125,6 @@ namespace Mirror
             ConcurrentQueue<Event> events;
             lock (clientLock)
             {
-                if (clientEvents != null) { Debug.LogWarning("Telepathy Client: already connecting or connected"); return; }
                 events = clientEvents = new ConcurrentQueue<Event>();
             }
             new Thread(() => ClientThread(address, events)) { IsBackground = true, Name = "Telepathy client" }.Start();
@@ -148,7 +146,7 @@ namespace Mirror
             }
             catch (Exception e)
             {
-                Debug.Log($"Telepathy Client: failed to connect to {address}:{Port} reason={e.Message}");
+                Debug.Log($"LAN client: no connection to {address}:{Port} ({e.Message})");
                 c?.Close();
                 events.Enqueue(new Event(Kind.Disconnected, 0));
                 return;

@@ -37,6 +37,18 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
+    public void ASecondHostOnThisMachineCannotTakeThePort()
+    {
+        Host();
+        using (var second = new OtherCopy("Joey", ""))
+        {
+            second.Send("click Main Menu/Host Button");
+            Assert.True(second.Shows("cannot be used"), second.Output);
+            Assert.Single(Manager.RoomPlayers);
+        }
+    }
+
+    [Fact]
     public void SteamWithoutSteamFallsBackToAPlainHost()
     {
         Start();

@@ -164,8 +164,9 @@ public class LobbyTests : GameTest
 
             joiner.Send("aim Open Sign", "input Interact");
             Assert.True(RunUntil(() => GameManager.instance.GameStarted), joiner.Output);
-            joiner.Send("screen");
-            Assert.True(joiner.Shows("Popup Notification/Text: Shop Opened!"), joiner.Output);
+            joiner.Send("screen", "find Open Sign");
+            Assert.True(joiner.Shows("Animator: Flip=True"), joiner.Output); // the server's trigger reaches the joiner
+            Assert.Contains("Popup Notification/Text: Shop Opened!", joiner.Recent);
 
             joiner.Send("move 1 0 0.6", "aim Iron Ore Box", "input Interact");
             Assert.True(RunUntil(() => other.position.x > 0), joiner.Output);

@@ -58,10 +58,14 @@ namespace Mirror
         internal static void NetworkUpdate()
         {
             if (!active) return;
-            if (NetworkServer.localConnection != null) NetworkServer.localConnection.Drain(OnData);
-            else transport?.ClientEarlyUpdate();
+            if (NetworkServer.localConnection != null)
+            {
+                NetworkServer.localConnection.Drain(OnData);
+                return;
+            }
+            transport?.ClientEarlyUpdate();
             // A remote client pings the server every two seconds, as Mirror does to measure the round trip.
-            if (isConnected && connection is NetworkConnectionToServer && !(connection is LocalConnectionToServer) && Time.unscaledTime >= nextPing)
+            if (isConnected && Time.unscaledTime >= nextPing)
             {
                 nextPing = Time.unscaledTime + 2;
                 connection.Send(new NetworkPingMessage { clientTime = Time.unscaledTime });

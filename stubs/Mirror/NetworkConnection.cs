@@ -1,7 +1,7 @@
 // Stand-in for Mirror networking: the connections. NetworkConnectionToClient is the server's end of a remote client
 // (messages go out through the transport), NetworkConnectionToServer the remote client's end; the Local* pair joins
 // the host's server and local client inside one process: what one sends waits in the other's queue until the
-// network update (NetworkManager.LateUpdate) hands it on, as the host's messages do in Mirror.
+// network update at the start of the next frame hands it on, as the host's messages do in Mirror.
 using System;
 using System.Collections.Generic;
 using System.Linq;

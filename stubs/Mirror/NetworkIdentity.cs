@@ -97,7 +97,7 @@ namespace Mirror
             TakeOwner(conn);
             if (isClient) NotifyAuthority();
             foreach (NetworkConnectionToClient c in new[] { previous, conn }.Distinct())
-                if (c != null && !(c is LocalConnectionToClient) && c.isReady) c.Send(SpawnMessageFor(c));
+                if (NetworkServer.IsReadyRemote(c)) c.Send(SpawnMessageFor(c));
         }
 
         void TakeOwner(NetworkConnectionToClient conn)
@@ -138,8 +138,7 @@ namespace Mirror
             Each(b => b.OnStartServer());
             if (!InServer) return;
             if (NetworkServer.localConnection != null && NetworkServer.localConnection.isReady) HostClientSpawn();
-            foreach (NetworkConnectionToClient c in NetworkServer.connections.Values.ToList())
-                if (c.isReady && !(c is LocalConnectionToClient)) c.Send(SpawnMessageFor(c));
+            foreach (NetworkConnectionToClient c in NetworkServer.ReadyRemotes()) c.Send(SpawnMessageFor(c));
         }
 
         internal SpawnMessage SpawnMessageFor(NetworkConnection conn)
@@ -158,12 +157,11 @@ namespace Mirror
         internal void ServerUnspawn(bool destroyed)
         {
             if (!InServer) return;
-            foreach (NetworkConnectionToClient c in NetworkServer.connections.Values.ToList())
-                if (c.isReady && !(c is LocalConnectionToClient))
-                {
-                    if (destroyed) c.Send(new ObjectDestroyMessage { netId = id });
-                    else c.Send(new ObjectHideMessage { netId = id });
-                }
+            foreach (NetworkConnectionToClient c in NetworkServer.ReadyRemotes())
+            {
+                if (destroyed) c.Send(new ObjectDestroyMessage { netId = id });
+                else c.Send(new ObjectHideMessage { netId = id });
+            }
             ClientUnspawn();
             Each(b => b.OnStopServer());
             NetworkServer.spawned.Remove(id);
@@ -222,8 +220,7 @@ namespace Mirror
             if (writer.Position == 0) return;
             sentState = now;
             var message = new EntityStateMessage { netId = id, payload = writer.ToArraySegment() };
-            foreach (NetworkConnectionToClient c in NetworkServer.connections.Values.ToList())
-                if (c.isReady && !(c is LocalConnectionToClient)) c.Send(message);
+            foreach (NetworkConnectionToClient c in NetworkServer.ReadyRemotes()) c.Send(message);
         }
 
         internal void ApplyState(ArraySegment<byte> payload)

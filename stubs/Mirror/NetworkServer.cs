@@ -22,6 +22,10 @@ namespace Mirror
 
         internal static uint NextNetId() => nextNetId++;
 
+        // The joined copies that see the spawned objects (the host's own client shares them and needs no messages).
+        internal static bool IsReadyRemote(NetworkConnectionToClient conn) => conn != null && conn.isReady && !(conn is LocalConnectionToClient);
+        internal static List<NetworkConnectionToClient> ReadyRemotes() => connections.Values.Where(IsReadyRemote).ToList();
+
         public static void Listen(int maxConns)
         {
             maxConnections = maxConns;

@@ -72,16 +72,13 @@ public class EndgameTests : GameTest
             var saved = SaveSystem.Load<ProgressionData>("ProgressionData");
             Assert.Equal((0, 3), (saved.GetLevelProgressionStars(1, 1), saved.GetLevelProgressionStars(1, 2)));
             // The joiner sees the results too; only the host can take everyone back.
-            joiner.Send("click Result Menu/Panel/Return Button", "screen");
-            Assert.True(joiner.Shows("Result Menu/Panel/Return Button/Text: Waiting on host"), joiner.Output);
-            Assert.Contains("Result Menu/Panel/Return Button is not interactable", joiner.Recent);
-            Assert.Contains("Result Menu/Panel/Difficulty: Band", joiner.Recent);
+            Assert.True(joiner.Sees("screen", "Result Menu/Panel/Difficulty: Band"), joiner.Output);
+            joiner.Send("click Result Menu/Panel/Return Button");
+            Assert.True(joiner.Sees("screen", "Result Menu/Panel/Return Button/Text: Waiting on host", "Result Menu/Panel/Return Button is not interactable"), joiner.Output);
 
             Run("click Result Menu/Panel/Return Button", "wait 3");
             Assert.Equal("<b>Duo</b> (2 Players) 3/3 Stars", Text("Lobby/Canvas/Difficulty"));
-            joiner.Send("screen");
-            Assert.True(joiner.Shows("Lobby/Canvas/Players/Player 2: Joey"), joiner.Output);
-            Assert.Contains("Lobby/Canvas/Players/Player 1: DefaultPlayerName", joiner.Recent);
+            Assert.True(joiner.Sees("screen", "Lobby/Canvas/Players/Player 2: Joey", "Lobby/Canvas/Players/Player 1: DefaultPlayerName"), joiner.Output);
             Assert.Equal(2, GameNetworkManager.instance.RoomPlayers.Count);
             Assert.DoesNotContain("second player", Output);
         }
@@ -186,10 +183,9 @@ public class EndgameTests : GameTest
         using (OtherCopy joiner = HostLevelWithJoiner())
         {
             Transform other = GameNetworkManager.instance.RoomPlayers[1].transform;
-            joiner.Send("move 0 -1 0.4", "move -1 0 1.8");
-            Assert.True(RunUntil(() => Active("Ragdoll(Clone)"), 12), joiner.Output);
-            Assert.Contains("Joey Fainted!", Text("Popup Notification/Text"));
-            Assert.True(RunUntil(() => !Active("Ragdoll(Clone)") && Vector3.Distance(other.position, Game.SpawnLocations[1].position) < 0.1f, 12), joiner.Output);
+            joiner.Send("move 0 -1 0.4", "move -1 0 1.8", "wait 6"); // the kill box takes five seconds
+            Assert.True(RunUntil(() => Active("Ragdoll(Clone)") && Active("Popup Notification/Text") && Text("Popup Notification/Text") == "Joey Fainted!"), joiner.Output);
+            Assert.True(RunUntil(() => !Active("Ragdoll(Clone)") && Vector3.Distance(other.position, Game.SpawnLocations[1].position) < 0.1f), joiner.Output);
         }
     }
 

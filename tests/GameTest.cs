@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Example;
@@ -90,6 +91,17 @@ public abstract class GameTest : IDisposable
         // Runs this copy's frames until the other copy has printed the text since the last Send.
         public bool Shows(string text, float seconds = 20) => RunUntil(() => Output.IndexOf(text, mark, StringComparison.Ordinal) >= 0, seconds);
 
+        // Sends the command again each second, as a user looks again, until the other copy has printed every text.
+        public bool Sees(string command, params string[] texts)
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                Send(command);
+                if (RunUntil(() => texts.All(Recent.Contains), 1)) return true;
+            }
+            return false;
+        }
+
         // Stops (STOP) or resumes (CONT) the process, as a frozen machine would.
         public void Signal(string signal) => Process.Start("kill", $"-{signal} {process.Id}").WaitForExit();
 
@@ -116,7 +128,10 @@ public abstract class GameTest : IDisposable
         Assert.True(RunUntil(() => GameHost.Find("Lobby/Canvas/Players/Player 2").GetComponent<TMPro.TMP_Text>().text == "Joey"), joiner.Output);
         Run("click Lobby/Canvas/Start Button");
         Assert.True(RunUntil(() => GameManager.instance != null && GameManager.instance.CanStartGame), joiner.Output);
-        Run("wait 1.5"); // both GameManagers set up the level a second after they start
+        // Both GameManagers set up the level a second after they start; the joiner's frames may run behind this copy's.
+        joiner.Send("wait 1.5", "screen");
+        Run("wait 1.5");
+        Assert.True(joiner.Shows("HUD/Time: 5:00"), joiner.Output);
         return joiner;
     }
 

@@ -68,16 +68,13 @@ public class LobbyTests : GameTest
             Assert.True(RunUntil(() => Manager.RoomPlayers.Count == 2), joiner.Output);
             Assert.Equal("<b>Duo</b> (2 Players) 0/3 Stars", Difficulty);
             Assert.True(RunUntil(() => Find<TMP_Text>("Lobby/Canvas/Players/Player 2").text == "Joey"), joiner.Output);
-            Assert.Contains("IP:127.0.0.1", joiner.Output);
+            Assert.True(RunUntil(() => joiner.Output.Contains("IP:127.0.0.1")), joiner.Output);
             Assert.Contains("\"LastIPv4Used\":\"localhost\"", File.ReadAllText(Path.Combine(joiner.DataPath, "Saves", "PlayerPreferences.txt")));
 
             // The leader's pick reaches the joiner, whose lobby lists both saved names.
             Run("click Lobby/Canvas/Levels/Level 1");
-            joiner.Send("wait 0.5", "screen");
-            Assert.True(joiner.Shows("Lobby/Canvas/Difficulty: <b>Duo</b> (2 Players) 0/3 Stars"), joiner.Output);
-            Assert.Contains("Lobby/Canvas/Players/Player 1: DefaultPlayerName", joiner.Recent);
-            Assert.Contains("Lobby/Canvas/Players/Player 2: Joey", joiner.Recent);
-            Assert.Contains("Lobby/Canvas/Lobby Name: DefaultPlayerName's Lobby", joiner.Recent);
+            Assert.True(joiner.Sees("screen", "Lobby/Canvas/Difficulty: <b>Duo</b> (2 Players) 0/3 Stars", "Lobby/Canvas/Players/Player 1: DefaultPlayerName",
+                "Lobby/Canvas/Players/Player 2: Joey", "Lobby/Canvas/Lobby Name: DefaultPlayerName's Lobby"), joiner.Output);
 
             joiner.Quit();
             Assert.True(RunUntil(() => Manager.RoomPlayers.Count == 1));
@@ -157,23 +154,19 @@ public class LobbyTests : GameTest
             Transform other = Manager.RoomPlayers[1].transform;
             Assert.Equal(new Vector3(-2.25f, 0, 0), NetworkClient.localPlayer.transform.position);
             Assert.Equal(new Vector3(-0.75f, 0, 0), other.position);
-            joiner.Send("wait 0.5", "screen");
-            Assert.True(joiner.Shows("HUD/Time: 5:00"), joiner.Output);
-            Assert.DoesNotContain("Loading", joiner.Recent);
+            Assert.DoesNotContain("Loading", joiner.Recent); // the screen HostLevelWithJoiner saw
             Assert.Throws<ArgumentException>(() => Find("HUD/Loading Page"));
 
             joiner.Send("aim Open Sign", "input Interact");
             Assert.True(RunUntil(() => GameManager.instance.GameStarted), joiner.Output);
-            joiner.Send("screen", "find Open Sign");
-            Assert.True(joiner.Shows("Animator: Flip=True"), joiner.Output); // the server's trigger reaches the joiner
-            Assert.Contains("Popup Notification/Text: Shop Opened!", joiner.Recent);
+            Assert.True(joiner.Sees("find Open Sign", "Animator: Flip=True"), joiner.Output); // the server's trigger reaches the joiner
+            Assert.True(joiner.Sees("screen", "Popup Notification/Text: Shop Opened!"), joiner.Output);
 
             joiner.Send("move 1 0 0.6", "aim Iron Ore Box", "input Interact");
             Assert.True(RunUntil(() => other.position.x > 0), joiner.Output);
             PlayerControl control = other.GetComponent<PlayerControl>();
-            Assert.True(RunUntil(() => control.HoldObject != null), joiner.Output);
+            Assert.True(RunUntil(() => control.HoldObject != null && control.HoldObject.GetComponent<NetworkIdentity>().connectionToClient == Manager.RoomPlayers[1].connectionToClient), joiner.Output);
             Assert.NotNull(control.HoldObject.GetComponent<Ore>());
-            Assert.Same(Manager.RoomPlayers[1].connectionToClient, control.HoldObject.GetComponent<NetworkIdentity>().connectionToClient);
         }
     }
 

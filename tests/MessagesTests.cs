@@ -25,6 +25,7 @@ public class MessagesTests : GameTest
             transport.OnClientDataReceived = (data, channel) => { received.Add(MessagePacking.Unpack(data).GetType()); deliver(data, channel); };
             Assert.True(RunUntil(() => GameNetworkManager.instance.RoomPlayers.Count == 2), host.Output);
 
+            Assert.True(host.Sees("screen", "Lobby/Canvas/Players/Player 2: DefaultPlayerName"), host.Output);
             host.Send("click Lobby/Canvas/Start Button");
             Assert.True(RunUntil(() => GameManager.instance != null && GameManager.instance.CanStartGame), host.Output);
             Run("hold LeftShift", "key T", "release LeftShift");
@@ -43,8 +44,7 @@ public class MessagesTests : GameTest
             Assert.Contains("Client Connected", Output);
             // ... and Ready, AddPlayer and the commands went the other way: the host made this copy's player and
             // shows its name.
-            host.Send("screen");
-            Assert.True(host.Shows("Player [connId=1]/Name Tag/Text: DefaultPlayerName"), host.Output);
+            Assert.True(host.Sees("screen", "Player [connId=1]/Name Tag/Text: DefaultPlayerName"), host.Output);
         }
     }
 }

@@ -72,9 +72,9 @@ public class EndgameTests : GameTest
             var saved = SaveSystem.Load<ProgressionData>("ProgressionData");
             Assert.Equal((0, 3), (saved.GetLevelProgressionStars(1, 1), saved.GetLevelProgressionStars(1, 2)));
             // The joiner sees the results too; only the host can take everyone back.
-            Assert.True(joiner.Sees("screen", "Result Menu/Panel/Difficulty: Band"), joiner.Output);
+            Assert.True(joiner.Sees("screen", "Result Menu/Panel/Difficulty: Band", "Result Menu/Panel/Return Button/Text: Waiting on host"), joiner.Output);
             joiner.Send("click Result Menu/Panel/Return Button");
-            Assert.True(joiner.Sees("screen", "Result Menu/Panel/Return Button/Text: Waiting on host", "Result Menu/Panel/Return Button is not interactable"), joiner.Output);
+            Assert.True(joiner.Shows("Result Menu/Panel/Return Button is not interactable"), joiner.Output);
 
             Run("click Result Menu/Panel/Return Button", "wait 3");
             Assert.Equal("<b>Duo</b> (2 Players) 3/3 Stars", Text("Lobby/Canvas/Difficulty"));

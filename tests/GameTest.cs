@@ -125,7 +125,7 @@ public abstract class GameTest : IDisposable
         Start();
         Run("click Main Menu/Host Button", "wait 0.5");
         var joiner = new OtherCopy("Joey", "join localhost");
-        Assert.True(RunUntil(() => GameHost.Find("Lobby/Canvas/Players/Player 2").GetComponent<TMPro.TMP_Text>().text == "Joey"), joiner.Output);
+        Assert.True(RunUntil(() => Find<TMPro.TMP_Text>("Lobby/Canvas/Players/Player 2").text == "Joey"), joiner.Output);
         Run("click Lobby/Canvas/Start Button");
         Assert.True(RunUntil(() => GameManager.instance != null && GameManager.instance.CanStartGame), joiner.Output);
         // Both GameManagers set up the level a second after they start; the joiner's frames may run behind this copy's.

@@ -170,6 +170,31 @@ public class LobbyTests : GameTest
         }
     }
 
+    // Mirror's NetworkTransform: what the joiner holds follows its hand on the host; what the host places, the joiner
+    // sees there.
+    [Fact]
+    public void ItemsTheJoinerHoldsAndCraftsStandInTheSamePlaceOnBothCopies()
+    {
+        using (OtherCopy joiner = HostLevelWithJoiner())
+        {
+            Run("aim Open Sign", "input Interact");
+            Assert.True(RunUntil(() => GameManager.instance.GameStarted));
+            joiner.Send("move 1 0 0.45", "aim Iron Ore Box", "input Interact", "wait 0.5", "move 0 -1 0.8", "wait 0.5", "find Ore(Clone)");
+            Assert.True(joiner.Shows("Ore(Clone) at"), joiner.Output);
+            Transform ore = Find("Ore(Clone)").transform;
+            Assert.True(RunUntil(() => joiner.Recent.Contains("Ore(Clone) at " + ore.position) && ore.position.z < -1), joiner.Output);
+
+            joiner.Send("input Throw 1", "input Throw 0", "hold LeftShift", "key R", "release LeftShift", "wait 1", "aim Leather(Clone)",
+                "input Interact", "wait 0.5", "aim Work Station", "input Interact", "wait 0.5", "aim Work Station/Tabs/Handle Tab",
+                "input Interact", "wait 0.5", "aim Work Station", "input Interact");
+            Vector3 spawn = Find<CraftingStation>("Work Station").spawnPosition.position;
+            Item item = null;
+            Assert.True(RunUntil(() => (item = UnityEngine.Object.FindObjectOfType<Item>()) != null && Vector3.Distance(spawn, item.transform.position) < 0.1f), joiner.Output);
+            Run("wait 1");
+            Assert.True(joiner.Sees("find Item(Clone)", "Item(Clone) at " + item.transform.position), joiner.Output);
+        }
+    }
+
     [Fact]
     public void AJoinerLeavingMidLevelIsDroppedAndItsOreReturnsToTheServer()
     {

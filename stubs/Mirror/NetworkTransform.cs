@@ -22,11 +22,14 @@ namespace Mirror
         {
             if (!Sends) return;
             if (transform.position == sharedPosition && transform.rotation == sharedRotation && transform.localScale == sharedScale) return;
-            Share(transform.position, transform.rotation, transform.localScale);
+            sharedPosition = transform.position;
+            sharedRotation = transform.rotation;
+            sharedScale = transform.localScale;
             if (isServer) RpcSync(sharedPosition, sharedRotation, sharedScale);
             else CmdSync(sharedPosition, sharedRotation, sharedScale);
         }
 
+        // Sets what another copy sent and remembers it as shared.
         void Share(Vector3 position, Quaternion rotation, Vector3 scale)
         {
             sharedPosition = transform.position = position;

@@ -404,6 +404,7 @@ public class Customer : NetworkBehaviour, IInteractable
         state = CustomerState.Leaving;
         RpcSetState(CustomerState.Leaving);
 
+        OnTargetReached -= CompleteOrder;
         OnTargetReached += CompleteOrder;
 
         //Take items from the station player
@@ -441,7 +442,7 @@ public class Customer : NetworkBehaviour, IInteractable
 
         OnOrderCompleted?.Invoke(this, orderData);
 
-        SaveData.instance.playerStats.UpdateStatistic(SaveData.instance.playerStats.OrdersCompleted, 1);
+        if (completed) SaveData.instance.playerStats.UpdateStatistic(SaveData.instance.playerStats.OrdersCompleted, 1);
     }
 
     [TargetRpc]

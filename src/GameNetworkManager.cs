@@ -63,7 +63,7 @@ public class GameNetworkManager : NetworkManager
 
             // Without an enabled matchmaking component, the transport set in the inspector is
             // kept.
-            if (GetComponent<BelveliaMatchmaking>().enabled)
+            if (GetComponent<BelveliaMatchmaking>() && GetComponent<BelveliaMatchmaking>().enabled)
             {
                 switch (GetComponent<BelveliaMatchmaking>().transport)
                 {

@@ -25,6 +25,7 @@ public class GenericOrder : Order
     {
         GenericOrder copy = (GenericOrder)ScriptableObject.CreateInstance<GenericOrder>();
         CopyBaseVariables(copy);
+        copy.TargetRequirements = this.TargetRequirements;
         copy.TargetRequirementSize = this.TargetRequirementSize;
         copy.AutoRequirementSize = this.AutoRequirementSize;
         copy.requirements = copy.requirements.CopyGenericRequirements(this.requirements);

@@ -25,7 +25,7 @@ public class ItemCrafting : NetworkBehaviour
             {
                 if (isValidPreview)
                 {
-                    previewConnectionSlot.IsBannedConnection(previewConnectionSlot.connection);
+                    previewConnectionSlot?.IsBannedConnection(previewConnectionSlot.connection);
                     MeshRenderer[] meshRenderers = previewItem.GetComponent<Item>().GetComponentsInChildren<MeshRenderer>();
                     foreach (MeshRenderer mr in meshRenderers)
                     {
@@ -46,6 +46,7 @@ public class ItemCrafting : NetworkBehaviour
             }
             else
             {
+                if (!isValidPreview) DestroyPreview();
                 isValidPreview = true;
             }
         }
@@ -124,7 +125,7 @@ public class ItemCrafting : NetworkBehaviour
                 NetworkCommands.instance.GainAuthorityForLocalPlayer(targetslot.GetComponentInParent<NetworkIdentity>());
             }
 
-            Vector3 oldPosition = incomingslot.transform.position;
+            Vector3 oldPosition = incomingslot.transform.root.position;
             targetslot.OrientIncomingSlot(incomingslot);
 
             bool collision = false;
@@ -202,7 +203,7 @@ public class ItemCrafting : NetworkBehaviour
 
     [Command] void CmdDestroyOldItem(NetworkIdentity identity)
     {
-        if (identity == null || identity.GetComponent<Item>() == null)
+        if (identity == null || identity.GetComponent<Item>() == null || identity.GetComponentInChildren<ItemComponent>() != null)
         {
             return;
         }

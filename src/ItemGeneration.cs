@@ -87,7 +87,11 @@ public class ItemGeneration : NetworkBehaviour
     public void SpawnPrefab(GameObject prefab, Vector3 position) => CmdSpawnPrefab(prefab.name, position );
 
     [Command]
-    void CmdSpawnPrefab(string name, Vector3 position) => NetworkSpawn(name, position);
+    void CmdSpawnPrefab(string name, Vector3 position)
+    {
+        GameObject prefab = GameNetworkManager.instance.spawnPrefabs.Find(p => p.name == name);
+        if (prefab != null && prefab.GetComponent<CraftingItem>() != null) NetworkSpawn(name, position);
+    }
 
     #endregion
 
@@ -427,7 +431,8 @@ public class ItemGeneration : NetworkBehaviour
                 return false;
             }
         }
-        return true;
+        if (!foundSpace) Destroy(component);
+        return foundSpace;
 
 
     }

@@ -34,7 +34,7 @@ public class KillBox : MonoBehaviour
     }
     private void OnTriggerExit(Collider collider)
     {
-        if (collider.GetComponentInParent<PlayerControl>())
+        if (collider.GetComponentInParent<PlayerControl>() == playerRef)
         {
             playerRef = null;
             StopAllCoroutines();

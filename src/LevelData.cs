@@ -68,7 +68,7 @@ public class LevelData : ScriptableObject
                 targetSpecificOrders--;
             }
 
-            while (targetSpecificOrders > 0)
+            while (targetSpecificOrders > 0 && normalOrders.Count > 0)
             {
                 NormalLevelOrder order = normalOrders[UnityEngine.Random.Range(0,normalOrders.Count)];
                 AddOrder(orders, time, order.order);

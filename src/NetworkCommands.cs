@@ -76,6 +76,7 @@ public class NetworkCommands : NetworkBehaviour
     [ClientRpc]
     void RpcNetworkDestroy(NetworkIdentity identity)
     {
+        if (!isServer) return;
         NetworkServer.UnSpawn(identity.gameObject);
         Destroy(identity.gameObject);
     }

@@ -76,6 +76,11 @@ public class NetworkLobby : NetworkBehaviour
         GameNetworkManager.OnRoomPlayersChanged += UpdateLevelProgression;
     }
 
+    void OnDestroy()
+    {
+        GameNetworkManager.OnRoomPlayersChanged -= UpdateLevelProgression;
+    }
+
     public void GiveAuthority(NetworkConnection conn)
     {
         // Hands client authority to connForAuthority, which Mirror commands need by default, then

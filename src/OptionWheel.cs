@@ -102,7 +102,7 @@ public class OptionWheel : MonoBehaviour
     {
         if(!focus)
         {
-            ClickEnd(false);
+            ClickEnd(true);
         }
     }
 

@@ -23,6 +23,7 @@ public class OrderManager : NetworkBehaviour
 
     public string GetRandomName()
     {
+        if (customerNames.Count == 0) Start();
         string newName = customerNames.ElementAt(Random.Range(0, customerNames.Count));
         customerNames.Remove(newName);
         return newName;

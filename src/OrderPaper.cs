@@ -29,6 +29,12 @@ public class OrderPaper : CraftingItem
     public int Id;
 
     public GameObject KeyOrderIcon;
+
+    void OnDestroy()
+    {
+        if (renderTexture) Destroy(renderTexture);
+    }
+
     public void Initialize()
     {
         if(orderData != null)

@@ -18,6 +18,7 @@ public class OrderPin : MonoBehaviour
         OrderNumber.text = "Order #" + orderData.baseOrder.orderNumber;
         Name.text = customer.name;
         Time.text = (customer.orderTimes.y + customer.orderTimes.z).ToString() ?? "";
+        Time.color = Color.white;
         KeyIcon.SetActive(orderData.keyOrder);
         this.customerRef = customer;
         customer.OnOrderTaken += TurnOnOrder;

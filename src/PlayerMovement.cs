@@ -76,6 +76,7 @@ public class PlayerMovement : NetworkBehaviour
     public float DistanceToGround;
 
     float OriginalHeight;
+    float OriginalGravity;
     float centerDiff;
 
     public override void OnStartAuthority()
@@ -89,6 +90,7 @@ public class PlayerMovement : NetworkBehaviour
     private void Awake()
     {
         OriginalHeight = GetComponent<CharacterController>().center.y;
+        OriginalGravity = Gravity;
     }
 
     private void Start()
@@ -110,7 +112,7 @@ public class PlayerMovement : NetworkBehaviour
         {
             JumpAndGravity();
             GroundedCheck();
-            Gravity = -15.0f;
+            Gravity = OriginalGravity;
         }
 
         if (move != Vector2.zero) speed = Mathf.Clamp(speed + 16 * acceleration * Time.deltaTime, 0, sprint ? 8 : 4);
@@ -295,7 +297,7 @@ public class PlayerMovement : NetworkBehaviour
         //Lower mesh to top global position of foot
         if (animator.GetFloat("Speed") <= 2)
         {
-            centerDiff = Mathf.Clamp(Mathf.Abs(leftFootPos.y - rightFootPos.y), centerDiff, 0.25f - (0.25f * (animator.GetFloat("Speed") / 2)));
+            centerDiff = Mathf.Clamp(Mathf.Abs(leftFootPos.y - rightFootPos.y), 0, 0.25f - (0.25f * (animator.GetFloat("Speed") / 2)));
             GetComponent<CharacterController>().center = Vector3.Lerp(GetComponent<CharacterController>().center, new Vector3(0, OriginalHeight + centerDiff, 0), 8f * Time.deltaTime);
         }
         else

@@ -37,8 +37,10 @@ public class PopupNotification : MonoBehaviour
 
     public void ShowPopup(string text, float time)
     {
-        // Cancels running tweens on the text object, so a new popup restarts its move from y 400.
+        // Cancels running tweens on the text and the canvas, so a new popup restarts its move from y 400
+        // and its fade-in from 0.
         LeanTween.cancel(popupText.gameObject);
+        LeanTween.cancel(canvasGroup.gameObject);
 
         canvasGroup.alpha = 0;
         popupText.text = text;

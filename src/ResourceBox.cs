@@ -106,6 +106,8 @@ public class ResourceBox : Workstation
 
     private void OnTriggerExit(Collider other)
     {
+        if (!other.GetComponentInParent<PlayerControl>()) return;
+
         canvasTransform.gameObject.SetActive(false);
         lookAtTarget = null;
     }

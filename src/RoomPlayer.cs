@@ -114,7 +114,7 @@ public class RoomPlayer : NetworkBehaviour
                         clientPingTimes[identity] += Time.unscaledDeltaTime;
                         var time = clientPingTimes[identity];
 
-                        if (time >= 0.5f)
+                        if (time >= 0.5f && time <= 30)
                         {
                             UpdateDisconnectPage("Waiting for " + identity.GetComponent<RoomPlayer>().DisplayName + " to reconnect... \n " + ((int)(30 - time)));
                             pauseGame = true;
@@ -123,6 +123,7 @@ public class RoomPlayer : NetworkBehaviour
                         else if (time > 30) //discconnected for to long
                         {
                             Debug.Log("KICK THE CLIENT");
+                            identity.connectionToClient?.Disconnect();
                         }
                     }
                 }
@@ -171,16 +172,19 @@ public class RoomPlayer : NetworkBehaviour
                 {
                     HUD.instance.DisconnectPage.GetComponentInChildren<TextMeshProUGUI>(true).text = "Waiting to reconnect...";
                     GameManager.instance.PauseGame();
+                    pausedForPing = true;
                 }
-                else
+                else if (pausedForPing)
                 {
                     GameManager.instance.UnPauseGame();
+                    pausedForPing = false;
                 }
             }
         }
     }
 
     float clientPingTime = 0;
+    bool pausedForPing;
     
     [ClientRpc]
     public void UpdateDisconnectPage(string text)
@@ -250,6 +254,7 @@ public class RoomPlayer : NetworkBehaviour
         if (isLeader)
         {
             Room.connForAuthority = connectionToClient;
+            Room.OnClientReady -= Room.GiveAuthority;
             Room.OnClientReady += Room.GiveAuthority;
         }
         else
@@ -286,6 +291,10 @@ public class RoomPlayer : NetworkBehaviour
     {
         GameNetworkManager.OnServerDisconnected -= DisconnectLobbyUpdate;
     }
+    void OnDestroy()
+    {
+        GameNetworkManager.OnRoomPlayersChanged -= UpdateClientList;
+    }
 
     void DisconnectLobbyUpdate()
     {
@@ -304,7 +313,7 @@ public class RoomPlayer : NetworkBehaviour
         foreach (var roomPlayer in FindObjectsOfType<RoomPlayer>())
         {
             if(roomPlayer.hasAuthority)
-                UpdateDisplay();
+                roomPlayer.UpdateDisplay();
         }
     }
     #endregion
@@ -396,7 +405,7 @@ public class RoomPlayer : NetworkBehaviour
 
     IEnumerator StartPing(NetworkIdentity identity)
     {
-        yield return new WaitForSeconds(0.05f);
+        yield return new WaitForSecondsRealtime(0.05f);
         NetworkCommands.instance.GetComponent<RoomPlayer>().CmdPingFinished(identity);
         clientPingTime = 0;
     }

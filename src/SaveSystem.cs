@@ -55,7 +55,7 @@ public static class SaveSystem
     {
         string folderPath = Application.persistentDataPath + "/Saves/";
         DirectoryInfo dirInfo = new DirectoryInfo(folderPath);
-        dirInfo.Delete(true);
+        if (dirInfo.Exists) dirInfo.Delete(true);
         Directory.CreateDirectory(folderPath);
 
 

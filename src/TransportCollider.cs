@@ -72,6 +72,10 @@ public class TransportCollider : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
+        if (other.GetComponentInParent<CraftingItem>())
+        {
+            other.GetComponentInParent<CraftingItem>().OnHoldServerCallback -= RemoveObjectCallback;
+        }
         RemoveAffectedObject(other.transform.root.gameObject);
         OnObjectExit?.Invoke(other.transform.root.gameObject);
     }

@@ -24,7 +24,10 @@ public class VFXParticleSystem : MonoBehaviour
                 if (seed == 0)
                     ps.useAutoRandomSeed = true;
                 else
+                {
+                    ps.useAutoRandomSeed = false;
                     ps.randomSeed = seed;
+                }
                 ps.Simulate(0, true, true);
             }
             Invoke("PlayVFXParticleSystem", delay);

@@ -189,6 +189,19 @@ public class EndgameTests : GameTest
         }
     }
 
+    // The host stands in the kill box while the joiner walks through it: the joiner leaving does not stop the host's
+    // timer.
+    [Fact]
+    public void AJoinerLeavingTheKillBoxLeavesTheHostsTimerRunning()
+    {
+        using (OtherCopy joiner = HostLevelWithJoiner())
+        {
+            joiner.Send("move 0 -1 0.4", "move -1 0 1.8", "move 1 0 1.8");
+            Run("move -1 0 1.5");
+            Assert.True(RunUntil(() => Control.deathTime > 0, 10), joiner.Output);
+        }
+    }
+
     // J27: a joiner that stops answering pauses the host's game until it answers again; a host that stops answering
     // pauses the joiner's.
     [Fact]
@@ -211,6 +224,30 @@ public class EndgameTests : GameTest
             joiner.Send("wait 1.5", "screen");
             Thread.Sleep(2500); // this copy, the host, runs no frames meanwhile
             Assert.True(joiner.Shows("HUD/Disconnect Page/Text: Waiting to reconnect..."), joiner.Output);
+        }
+    }
+
+    // With three players, the one that answers is paused with the host while the other does not answer.
+    [Fact]
+    public void AJoinerThatAnswersStaysPausedWhileAnotherDoesNot()
+    {
+        Start();
+        Run("click Main Menu/Host Button", "wait 0.5");
+        using (var joey = new OtherCopy("Joey", "join localhost"))
+        {
+            Assert.True(RunUntil(() => Text("Lobby/Canvas/Players/Player 2") == "Joey"), joey.Output);
+            using (var bob = new OtherCopy("Bob", "join localhost"))
+            {
+                Assert.True(RunUntil(() => Text("Lobby/Canvas/Players/Player 3") == "Bob"), bob.Output);
+                Run("click Lobby/Canvas/Start Button");
+                Assert.True(RunUntil(() => Game != null && Game.CanStartGame && Room.clients.Count == 2), bob.Output);
+                Run("wait 2");
+                bob.Signal("STOP");
+                Assert.True(RunUntil(() => Game.GamePaused, 5));
+                Assert.True(joey.Sees("screen", "HUD/Disconnect Page/Text: Waiting for Bob to reconnect..."), joey.Output);
+                bob.Signal("CONT");
+                Assert.True(RunUntil(() => !Game.GamePaused, 10), joey.Output);
+            }
         }
     }
 

@@ -76,6 +76,14 @@ public class LobbyTests : GameTest
             Assert.True(joiner.Sees("screen", "Lobby/Canvas/Difficulty: <b>Duo</b> (2 Players) 0/3 Stars", "Lobby/Canvas/Players/Player 1: DefaultPlayerName",
                 "Lobby/Canvas/Players/Player 2: Joey", "Lobby/Canvas/Lobby Name: DefaultPlayerName's Lobby"), joiner.Output);
 
+            // A third copy that leaves again is dropped from the joiner's lobby too.
+            using (var third = new OtherCopy("Bob", "join localhost"))
+            {
+                Assert.True(joiner.Sees("screen", "Lobby/Canvas/Players/Player 3: Bob"), joiner.Output);
+                third.Quit();
+                Assert.True(joiner.Sees("screen", "Lobby/Canvas/Players/Player 3: Player 3"), joiner.Output);
+            }
+
             joiner.Quit();
             Assert.True(RunUntil(() => Manager.RoomPlayers.Count == 1));
             Assert.Contains("Disconnect", Output);

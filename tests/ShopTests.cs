@@ -123,6 +123,29 @@ public class ShopTests : GameTest
             Assert.Contains(orders[150], o => o.KeyOrder);
             Assert.All(orders.Keys, t => Assert.InRange(t, 1, level.LevelTime));
         }
+
+        // A level with no normal orders to fill its count with has no orders, and no error.
+        var empty = ScriptableObject.CreateInstance<LevelData>();
+        JsonUtility.FromJsonOverwrite("{\"normalOrders\": [], \"specificOrders\": [], \"keyOrders\": []}", empty);
+        Assert.Empty(empty.InitializeOrders());
+    }
+
+    // Nine orders, one more than there are customer names: each customer still gets a name, and each generated
+    // generic order keeps the one or two requirements its asset asks for.
+    [Fact]
+    public void MoreOrdersThanNamesStillArriveWithTheirAssetsRequirementRange()
+    {
+        Start("Level 1");
+        Run("wait 1");
+        var manager = Find<OrderManager>(Player);
+        var names = Resources.Load<TextAsset>("Text Data/Customer Names").text.Split('\n');
+        Random.InitState(3);
+        for (int i = 0; i < 9; i++) manager.SpawnOrder(Resources.Load<Order>("Orders/Generic Order"));
+        Run("wait 0.5");
+        var customers = Object.FindObjectsOfType<Customer>();
+        Assert.Equal(9, customers.Length);
+        Assert.All(customers, c => Assert.Contains(c.name, names));
+        Assert.All(customers, c => Assert.InRange(c.orderData.genericOrder.requirements.componentRequirements.Count, 1, 2));
     }
 
     [Fact]
@@ -130,6 +153,7 @@ public class ShopTests : GameTest
     {
         Customer customer = OpenAndWaitForCustomer(10.2f);
         string name = customer.name;
+        float completed = SaveData.instance.playerStats.OrdersCompleted.value;
         Run("wait 19");
         Assert.Equal("- - -", Find<TMPro.TMP_Text>("HUD/Errors").text);
         Run("wait 1.5");
@@ -138,6 +162,7 @@ public class ShopTests : GameTest
         Assert.Equal("x - -", Find<TMPro.TMP_Text>("HUD/Errors").text);
         Assert.Equal("Leaving", customer.bubbleText.text);
         Assert.Contains(name, Find<OrderManager>(Player).customerNames);
+        Assert.Equal(completed, SaveData.instance.playerStats.OrdersCompleted.value);
         Assert.False(Find<OrderPin>("Bulletin Board/Pin 1").Subsribed);
         Run("wait 5");
         Assert.True(customer == null);
@@ -191,6 +216,10 @@ public class ShopTests : GameTest
         Run("wait 0.6");
         Assert.Equal("Hello", Find<PopupNotification>("Popup Notification").popupText.text);
         Assert.True(Alpha<PopupNotification>() > 0.9f);
+        // A new popup while that one fades out fades in and out on its own.
+        PopupNotification.instance.ShowPopup("Again", 0.3f);
+        Run("wait 0.4");
+        Assert.True(Alpha<PopupNotification>() > 0.8f);
         Run("wait 1.1");
         Assert.Equal(0f, Alpha<PopupNotification>());
 

@@ -88,6 +88,7 @@ namespace UnityEngine
                 case null: return !endOfFrame;
                 case WaitForEndOfFrame _: return endOfFrame;
                 case WaitForSeconds w: return !endOfFrame && Time.time >= w.until;
+                case WaitForSecondsRealtime r: return !endOfFrame && Time.unscaledTime >= r.until;
                 case Coroutine c: return !endOfFrame && c.done;
                 case AsyncOperation op: return !endOfFrame && op.isDone;
                 default: return !endOfFrame;
@@ -104,6 +105,7 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) w.until = Time.time + w.seconds;
+                if (y is WaitForSecondsRealtime r) r.until = Time.unscaledTime + r.seconds;
                 waitingFor = y;
                 return;
             }
@@ -117,6 +119,14 @@ namespace UnityEngine
         internal readonly float seconds;
         internal float until;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    // Counts unscaled time, so it ends while the game is paused (timeScale 0).
+    public sealed class WaitForSecondsRealtime : YieldInstruction
+    {
+        internal readonly float seconds;
+        internal float until;
+        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }

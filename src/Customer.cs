@@ -64,6 +64,7 @@ public class Customer : NetworkBehaviour, IInteractable
     public GameObject Interact(GameObject caller, GameObject[] parameters, int id = 0)
     {
         Debug.Log("Interact Customer");
+        if (state == CustomerState.Leaving) return null;
         if (!orderTaken)
         {
             // Gave Order / Paper to customer

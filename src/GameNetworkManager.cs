@@ -158,6 +158,7 @@ public class GameNetworkManager : NetworkManager
         public override void OnClientDisconnect(NetworkConnection conn)
         {
             base.OnClientDisconnect(conn);
+            Time.timeScale = 1f;
             Debug.Log("Client Disconnected");
             OnClientDisconnected?.Invoke();
         }

@@ -112,7 +112,7 @@ public class ItemCrafting : NetworkBehaviour
             return false;
         }
 
-        if (!isValidPreview && !preview)
+        if (!isValidPreview && !preview && !generation)
         {
             WarningText.instance.ShowText("Connection blocked, no space", 1f);
             return false;

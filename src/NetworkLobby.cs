@@ -73,6 +73,7 @@ public class NetworkLobby : NetworkBehaviour
 
         OnLobbyStart?.Invoke();
 
+        SetDifficulty(levelDifficulty);
         GameNetworkManager.OnRoomPlayersChanged += UpdateLevelProgression;
     }
 

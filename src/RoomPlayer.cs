@@ -406,6 +406,7 @@ public class RoomPlayer : NetworkBehaviour
     IEnumerator StartPing(NetworkIdentity identity)
     {
         yield return new WaitForSecondsRealtime(0.05f);
+        while (!NetworkClient.ready) yield return null;
         NetworkCommands.instance.GetComponent<RoomPlayer>().CmdPingFinished(identity);
         clientPingTime = 0;
     }

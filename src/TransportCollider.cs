@@ -24,6 +24,7 @@ public class TransportCollider : MonoBehaviour
 
     public void UpdateCollider(Vector3 movement)
     {
+        affectedObjects.RemoveAll(o => o == null);
         foreach(GameObject g in affectedObjects)
         {
             if(GetComponentInParent<TransportBehavior>().hasAuthority)

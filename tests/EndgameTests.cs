@@ -81,6 +81,13 @@ public class EndgameTests : GameTest
             Assert.True(joiner.Sees("screen", "Lobby/Canvas/Players/Player 2: Joey", "Lobby/Canvas/Players/Player 1: DefaultPlayerName"), joiner.Output);
             Assert.Equal(2, GameNetworkManager.instance.RoomPlayers.Count);
             Assert.DoesNotContain("second player", Output);
+
+            // Started again from the new lobby, the pair plays the duo's level and the joiner's ping still answers.
+            Run("click Lobby/Canvas/Start Button");
+            Assert.True(RunUntil(() => Game != null && Game.CanStartGame), joiner.Output);
+            Assert.Equal("Level 1 Duo", Game.levelData.name);
+            Run("wait 3");
+            Assert.False(Game.GamePaused);
         }
     }
 
@@ -224,6 +231,13 @@ public class EndgameTests : GameTest
             joiner.Send("wait 1.5", "screen");
             Thread.Sleep(2500); // this copy, the host, runs no frames meanwhile
             Assert.True(joiner.Shows("HUD/Disconnect Page/Text: Waiting to reconnect..."), joiner.Output);
+
+            // The host quits meanwhile: back in its menu, the joiner's own game runs again.
+            Example.GameHost.Stop();
+            Assert.True(joiner.Shows("Scene loaded: Menu"), joiner.Output);
+            joiner.Send("click Main Menu/Host Button", "wait 1", "click Lobby/Canvas/Start Button", "wait 3", "find Loading Page");
+            Assert.True(joiner.Shows("HUD/Loading Page at"), joiner.Output);
+            Assert.Matches(@"HUD/Loading Page at \(.*\) inactive", joiner.Recent);
         }
     }
 

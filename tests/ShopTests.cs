@@ -168,6 +168,21 @@ public class ShopTests : GameTest
         Assert.True(customer == null);
     }
 
+    // A customer that has started to leave takes no order.
+    [Fact]
+    public void ALeavingCustomerTakesNoOrder()
+    {
+        Customer customer = OpenAndWaitForCustomer(10.2f);
+        WalkTo(-0.4f, 0.5f);
+        while (customer.state != Customer.CustomerState.Leaving) Run("");
+        float managed = SaveData.instance.playerStats.OrdersManaged.value;
+        Interact(customer.name);
+        Run("wait 0.3");
+        Assert.Contains("Interact Customer", Output);
+        Assert.Equal(Customer.CustomerState.Leaving, customer.state);
+        Assert.Equal(managed, SaveData.instance.playerStats.OrdersManaged.value);
+    }
+
     [Fact]
     public void TakingAnOrderMovesThePaperToTheCounterOnce()
     {

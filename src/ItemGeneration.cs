@@ -89,8 +89,8 @@ public class ItemGeneration : NetworkBehaviour
     [Command]
     void CmdSpawnPrefab(string name, Vector3 position)
     {
-        GameObject prefab = GameNetworkManager.instance.spawnPrefabs.Find(p => p.name == name);
-        if (prefab != null && prefab.GetComponent<CraftingItem>() != null) NetworkSpawn(name, position);
+        if (GameNetworkManager.instance.spawnablePrefabs.TryGetValue(name, out GameObject prefab) && prefab.GetComponent<CraftingItem>() != null)
+            NetworkSpawn(name, position);
     }
 
     #endregion

@@ -6,17 +6,11 @@ public class CraftingItem : NetworkMovable, IInteractable, IHoldable
 {
 	public virtual GameObject Interact(GameObject caller, GameObject[] parameters, int id = 0)
 	{
-		bool flag = parameters[0] == null && caller.GetComponent<PlayerControl>();
-		GameObject result;
-		if (flag)
+		if (parameters[0] == null && caller.GetComponent<PlayerControl>())
 		{
-			result = this.Hold(caller);
+			return Hold(caller);
 		}
-		else
-		{
-			result = null;
-		}
-		return result;
+		return null;
 	}
 
 	public virtual GameObject UnInteract(GameObject caller, GameObject[] parameters, int id = 0)
@@ -26,20 +20,16 @@ public class CraftingItem : NetworkMovable, IInteractable, IHoldable
 
 	public virtual GameObject Hold(GameObject caller)
 	{
-		caller.GetComponent<PlayerControl>().SetHoldObject(base.gameObject);
-		this.OnAuthorityStart += this.DisableCollider;
-		Action<PlayerControl> onHold = this.OnHold;
-		if (onHold != null)
-		{
-			onHold(caller.GetComponent<PlayerControl>());
-		}
-		this.CmdHoldServerCallback(caller.GetComponent<NetworkIdentity>(), base.GetComponent<NetworkIdentity>());
-		return base.gameObject;
+		caller.GetComponent<PlayerControl>().SetHoldObject(gameObject);
+		OnAuthorityStart += DisableCollider;
+		OnHold?.Invoke(caller.GetComponent<PlayerControl>());
+		CmdHoldServerCallback(caller.GetComponent<NetworkIdentity>(), GetComponent<NetworkIdentity>());
+		return gameObject;
 	}
 
 	public void CmdHoldServerCallback(NetworkIdentity identity, NetworkIdentity holdidentity)
 	{
-		this.CmdHoldServer(holdidentity);
+		CmdHoldServer(holdidentity);
 	}
 
 	[Command(requiresAuthority = false)]
@@ -49,28 +39,20 @@ public class CraftingItem : NetworkMovable, IInteractable, IHoldable
 		{
 			return;
 		}
-		Action<PlayerControl, NetworkIdentity> onHoldServerCallback = this.OnHoldServerCallback;
-		if (onHoldServerCallback != null)
-		{
-			onHoldServerCallback(sender.identity.GetComponent<PlayerControl>(), holdidentity);
-		}
+		OnHoldServerCallback?.Invoke(sender.identity.GetComponent<PlayerControl>(), holdidentity);
 	}
 
 	public virtual GameObject Drop(GameObject caller)
 	{
-		this.EnableCollider();
-		Action<PlayerControl> onDropped = this.OnDropped;
-		if (onDropped != null)
-		{
-			onDropped(caller.GetComponent<PlayerControl>());
-		}
-		this.CmdDroppedServerCallback(caller.GetComponent<NetworkIdentity>(), base.GetComponent<NetworkIdentity>());
-		return base.gameObject;
+		EnableCollider();
+		OnDropped?.Invoke(caller.GetComponent<PlayerControl>());
+		CmdDroppedServerCallback(caller.GetComponent<NetworkIdentity>(), GetComponent<NetworkIdentity>());
+		return gameObject;
 	}
 
 	public void CmdDroppedServerCallback(NetworkIdentity identity, NetworkIdentity holdidentity)
 	{
-		this.CmdDroppedServer(holdidentity);
+		CmdDroppedServer(holdidentity);
 	}
 
 	[Command(requiresAuthority = false)]
@@ -80,11 +62,7 @@ public class CraftingItem : NetworkMovable, IInteractable, IHoldable
 		{
 			return;
 		}
-		Action<PlayerControl, NetworkIdentity> onDroppedServerCallback = this.OnDroppedServerCallback;
-		if (onDroppedServerCallback != null)
-		{
-			onDroppedServerCallback(sender.identity.GetComponent<PlayerControl>(), holdidentity);
-		}
+		OnDroppedServerCallback?.Invoke(sender.identity.GetComponent<PlayerControl>(), holdidentity);
 	}
 
 	public Action<PlayerControl> OnHold;

@@ -7,16 +7,16 @@ public class TanningRack : RefiningStation
 	public override void Start()
 	{
 		base.Start();
-		this.LeatherMesh.SetActive(false);
-		this.VFX.SetActive(false);
-		base.Invoke("InitializeTanningRack", Time.deltaTime);
+		LeatherMesh.SetActive(false);
+		VFX.SetActive(false);
+		Invoke("InitializeTanningRack", Time.deltaTime);
 	}
 
 	private void InitializeTanningRack()
 	{
-		if (base.isServer)
+		if (isServer)
 		{
-			base.GetComponent<NetworkIdentity>().AssignClientAuthority(GameNetworkManager.instance.RoomPlayers[0].GetComponent<NetworkIdentity>().connectionToClient);
+			GetComponent<NetworkIdentity>().AssignClientAuthority(GameNetworkManager.instance.RoomPlayers[0].GetComponent<NetworkIdentity>().connectionToClient);
 		}
 	}
 
@@ -27,30 +27,24 @@ public class TanningRack : RefiningStation
 
 	public override GameObject Interact(GameObject caller, GameObject[] parameters, int id = 0)
 	{
-		bool flag = caller != null && parameters != null && parameters[0] != null;
-		if (flag)
+		if (caller != null && parameters != null && parameters[0] != null)
 		{
-			this.Argument = parameters[0];
-			bool flag2 = this.craftingState != CraftingState.Ready;
-			if (flag2)
+			Argument = parameters[0];
+			if (craftingState != CraftingState.Ready)
 			{
 				NetworkCommands.instance.ShowWarningText(caller.GetComponent<NetworkIdentity>().connectionToClient, "Must have an empty hand to pick it up", 1f);
 				return null;
 			}
-			bool flag3 = this.Argument.GetComponent<RawMaterial>() != null;
-			if (flag3)
+			if (Argument.GetComponent<RawMaterial>() != null)
 			{
-				TanningRack.TanningRecipe[] array = this.recipes;
-				for (int i = 0; i < array.Length; i++)
+				foreach (TanningRecipe recipe in recipes)
 				{
-					TanningRack.TanningRecipe recipe = array[i];
-					bool flag4 = this.Argument.GetComponent<RawMaterial>().materialType == recipe.ingredient;
-					if (flag4)
+					if (Argument.GetComponent<RawMaterial>().materialType == recipe.ingredient)
 					{
-						this.result = recipe.result;
-						this.DestroyHoldObject(caller.GetComponent<NetworkIdentity>().connectionToClient);
-						this.InitiateCrafting(this.result);
-						base.UpdateRefiningStat(caller.GetComponent<NetworkIdentity>().connectionToClient);
+						result = recipe.result;
+						DestroyHoldObject(caller.GetComponent<NetworkIdentity>().connectionToClient);
+						InitiateCrafting(result);
+						UpdateRefiningStat(caller.GetComponent<NetworkIdentity>().connectionToClient);
 						return null;
 					}
 				}
@@ -63,11 +57,10 @@ public class TanningRack : RefiningStation
 		}
 		else
 		{
-			bool flag5 = this.craftingState == CraftingState.Finished;
-			if (flag5)
+			if (craftingState == CraftingState.Finished)
 			{
-				this.FinishCrafting();
-				this.GenerateResult(caller.GetComponent<NetworkIdentity>().connectionToClient);
+				FinishCrafting();
+				GenerateResult(caller.GetComponent<NetworkIdentity>().connectionToClient);
 			}
 		}
 		return null;
@@ -77,54 +70,53 @@ public class TanningRack : RefiningStation
 	public void GenerateResult(NetworkConnection caller)
 	{
 		ItemGeneration itemGeneration = caller.identity.GetComponent<ItemGeneration>();
-		itemGeneration.OnMaterialGenerated += this.CompleteRefining;
-		caller.identity.GetComponent<ItemGeneration>().SpawnLeatherMaterial(this.result.ToString());
+		itemGeneration.OnMaterialGenerated += CompleteRefining;
+		caller.identity.GetComponent<ItemGeneration>().SpawnLeatherMaterial(result.ToString());
 	}
 
 	public void InitiateCrafting(RefinedMaterialType r)
 	{
-		this.CmdInitiateCrafting(r);
+		CmdInitiateCrafting(r);
 	}
 
 	[Command]
 	private void CmdInitiateCrafting(RefinedMaterialType r)
 	{
-		this.RpcInitiateCrafting(r);
+		RpcInitiateCrafting(r);
 	}
 
 	[ClientRpc]
 	private void RpcInitiateCrafting(RefinedMaterialType r)
 	{
-		this.result = r;
-		this.LeatherMesh.SetActive(true);
-		this.LeatherMesh.GetComponent<Renderer>().material = this.rawDeerSkin;
-		base.StartCoroutine(this.CraftTimer());
+		result = r;
+		LeatherMesh.SetActive(true);
+		LeatherMesh.GetComponent<Renderer>().material = rawDeerSkin;
+		StartCoroutine(CraftTimer());
 	}
 
 	public void FinishCrafting()
 	{
-		this.CmdFinishCrafting();
+		CmdFinishCrafting();
 	}
 
 	[Command]
 	private void CmdFinishCrafting()
 	{
-		this.RpcFinishCrafting();
+		RpcFinishCrafting();
 	}
 
 	[ClientRpc]
 	private void RpcFinishCrafting()
 	{
-		this.LeatherMesh.SetActive(false);
-		this.VFX.SetActive(false);
-		this.craftingState = CraftingState.Ready;
+		LeatherMesh.SetActive(false);
+		VFX.SetActive(false);
+		craftingState = CraftingState.Ready;
 	}
 
 	public void CompleteRefining(GameObject material)
 	{
-		NetworkCommands.instance.GetComponent<ItemGeneration>().OnMaterialGenerated -= this.CompleteRefining;
-		bool flag = material != null;
-		if (flag)
+		NetworkCommands.instance.GetComponent<ItemGeneration>().OnMaterialGenerated -= CompleteRefining;
+		if (material != null)
 		{
 			NetworkCommands.instance.GetComponent<PlayerControl>().HoldGameObject(material);
 		}
@@ -132,12 +124,11 @@ public class TanningRack : RefiningStation
 
 	private System.Collections.IEnumerator CraftTimer()
 	{
-		this.craftingState = CraftingState.Crafting;
+		craftingState = CraftingState.Crafting;
 		yield return new WaitForSeconds(10f);
-		this.craftingState = CraftingState.Finished;
-		this.LeatherMesh.GetComponent<Renderer>().material = this.deerSkin;
-		this.VFX.SetActive(true);
-		yield break;
+		craftingState = CraftingState.Finished;
+		LeatherMesh.GetComponent<Renderer>().material = deerSkin;
+		VFX.SetActive(true);
 	}
 
 	public GameObject Argument;
@@ -152,7 +143,7 @@ public class TanningRack : RefiningStation
 
 	public CraftingState craftingState;
 
-	public TanningRack.TanningRecipe[] recipes;
+	public TanningRecipe[] recipes;
 
 	public RefinedMaterialType result;
 

@@ -5,7 +5,7 @@ public class WorkCraftingStation : CraftingStation
 	public override void InitializeCraftingStation()
 	{
 		base.InitializeCraftingStation();
-		this.incorrectInputText = "Requires leather";
+		incorrectInputText = "Requires leather";
 	}
 
 	public override bool VerifyRefinedMaterial(GameObject material)
@@ -15,13 +15,13 @@ public class WorkCraftingStation : CraftingStation
 
 	public void CraftHandle()
 	{
-		base.CraftItemComponent(ComponentType.Handle);
-		Debug.Log("Crafted Handle: " + this.Argument.name);
+		CraftItemComponent(ComponentType.Handle);
+		Debug.Log("Crafted Handle: " + Argument.name);
 	}
 
 	public void CraftExtension()
 	{
-		base.CraftItemComponent(ComponentType.Extension);
-		Debug.Log("Crafted Extension: " + this.Argument.name);
+		CraftItemComponent(ComponentType.Extension);
+		Debug.Log("Crafted Extension: " + Argument.name);
 	}
 }

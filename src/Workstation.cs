@@ -5,7 +5,7 @@ public class Workstation : NetworkBehaviour, IInteractable
 {
 	public virtual void Start()
 	{
-		InteractableOutline.Interactable.InitializeHighlight(base.gameObject);
+		InteractableOutline.Interactable.InitializeHighlight(gameObject);
 	}
 
 	public virtual void Update()

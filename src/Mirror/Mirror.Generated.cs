@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace Mirror
 {
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     public static class GeneratedNetworkCode {
         // ReadyMessage Read/Write
         public static ReadyMessage _Read_Mirror_ReadyMessage(NetworkReader reader)

@@ -81,7 +81,7 @@ public class Customer : NetworkBehaviour, IInteractable
                 // Checks if player interacts with a valid item
                 if (containerItem && CompletedOrder == false)
                 {
-                    if (orderData.orderType == OrderType.ExcatEquipmentOrder)
+                    if (orderData.orderType == OrderType.Custom)
                     {
                         score = caller.GetComponent<ItemCrafting>().CompareItems(targetItem, containerItem);
                     }
@@ -308,26 +308,23 @@ public class Customer : NetworkBehaviour, IInteractable
     [ClientRpc]
     void RpcHandleCustomerReachedStation(bool orderTaken)
     {
-        if (orderTaken || !orderTaken)
+        Color color = new Color(1, 1, 1, 1);
+
+        if (orderData.keyOrder)
         {
-            Color color = new Color(1, 1, 1, 1);
+            color = new Color(1, 0.5f, 0.5f, 1);
+        }
 
-            if (orderData.keyOrder)
-            {
-                color = new Color(1, 0.5f, 0.5f, 1);
-            }
+        // Create Mission Indicator, Flicker it when time is running out
+        indicator = FindObjectOfType<UISpawner>().AddTargetIndicator(gameObject, new Vector3(0, 2.1f, 0), color, "?");
 
-            // Create Mission Indicator, Flicker it when time is running out
-            indicator = FindObjectOfType<UISpawner>().AddTargetIndicator(gameObject, new Vector3(0, 2.1f, 0), color, "?");
-
-            if (!orderTaken)
-            {
-                indicator.SetText(color, "?");
-            }
-            else
-            {
-                indicator.SetText(color, "Order #" + orderData.baseOrder.orderNumber);
-            }
+        if (!orderTaken)
+        {
+            indicator.SetText(color, "?");
+        }
+        else
+        {
+            indicator.SetText(color, "Order #" + orderData.baseOrder.orderNumber);
         }
     }
 

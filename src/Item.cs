@@ -40,11 +40,11 @@ public class Item : CraftingItem
 
         Vector4 maxes = Vector4.zero;
         midpoint = Vector3.zero;
-        foreach (Component itemco_mp in itemComponents)
+        foreach (Component component in itemComponents)
         {
-            ItemComponent itemComponent = itemco_mp.GetComponent<ItemComponent>();
+            ItemComponent itemComponent = component.GetComponent<ItemComponent>();
             itemComponent.ComponentID = componentID++;
-            Components.Add(itemco_mp.gameObject);
+            Components.Add(component.gameObject);
             ItemCode += itemComponent.ComponentID.ToString() + "-" + itemComponent.CompleteCode + "+";
             foreach (ConnectionSlot connection in itemComponent.GetComponentsInChildren<ConnectionSlot>())
             {
@@ -79,22 +79,21 @@ public class Item : CraftingItem
     public Vector4 FindMaxExtents(Vector4 maxes, Vector3 point)
     {
         Vector4 newMaxes = new Vector4(maxes.x, maxes.y, maxes.z, maxes.w);
-        Vector3 offset = point;
-        if (offset.x < maxes.x)
+        if (point.x < maxes.x)
         {
-            newMaxes.x = offset.x;
+            newMaxes.x = point.x;
         }
-        if (offset.x > maxes.y)
+        if (point.x > maxes.y)
         {
-            newMaxes.y = offset.x;
+            newMaxes.y = point.x;
         }
-        if (offset.y < maxes.z)
+        if (point.y < maxes.z)
         {
-            newMaxes.z = offset.y;
+            newMaxes.z = point.y;
         }
-        if (offset.y > maxes.w)
+        if (point.y > maxes.w)
         {
-            newMaxes.w = offset.y;
+            newMaxes.w = point.y;
         }
         return newMaxes;
     }

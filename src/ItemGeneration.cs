@@ -7,7 +7,7 @@ using UnityEngine;
 public class ItemGeneration : NetworkBehaviour
 {
     protected Dictionary<string, GameObject> ItemComponents;
-    protected Dictionary<string, GameObject> ExtentsionComponents;
+    protected Dictionary<string, GameObject> ExtensionComponents;
     protected Dictionary<string, GameObject> ExpansionComponents;
     protected Dictionary<string, GameObject> EndComponents;
     protected Dictionary<string, GameObject> RefinedMaterials;
@@ -31,7 +31,7 @@ public class ItemGeneration : NetworkBehaviour
     private void Awake()
     {
         ItemComponents = new Dictionary<string, GameObject>();
-        ExtentsionComponents = new Dictionary<string, GameObject>();
+        ExtensionComponents = new Dictionary<string, GameObject>();
         ExpansionComponents = new Dictionary<string, GameObject>();
         EndComponents = new Dictionary<string, GameObject>();
 
@@ -45,7 +45,7 @@ public class ItemGeneration : NetworkBehaviour
 
             if(component.GetConnectionSlot(ConnectionSlot.ConnectionType.Up) && component.ConnectionSlots.Length >= 2)
             {
-                ExtentsionComponents.Add(go.name, go);
+                ExtensionComponents.Add(go.name, go);
                 if(component.ConnectionSlots.Length >= 4)
                 {
                     ExpansionComponents.Add(go.name, go);
@@ -279,8 +279,6 @@ public class ItemGeneration : NetworkBehaviour
     [Command]
     void CmdGenerateItem(int size, string[] validComponents, string[] validMaterials, string[] validEnchantments, Order order)
     {
-        var itemCrafting = GetComponent<ItemCrafting>();
-
         List<string> componentCodes = new List<string>();
         List<string> connectionCodes = new List<string>();
 
@@ -297,7 +295,7 @@ public class ItemGeneration : NetworkBehaviour
 
         size -= 1;
 
-        var ExtentsionFilteredList = FilterList(ExtentsionComponents, validComponents, validMaterials);
+        var ExtensionFilteredList = FilterList(ExtensionComponents, validComponents, validMaterials);
         var EndFilteredList = FilterList(EndComponents, validComponents, validMaterials);
 
         int index = 1;
@@ -306,7 +304,7 @@ public class ItemGeneration : NetworkBehaviour
         {
             if(size / 2 + 1 > OpenComponents.Count || EndFilteredList.Count == 0)
             {
-                if (GenerationAddToItem(item, OpenComponents, ExtentsionFilteredList, validEnchantments, componentCodes, connectionCodes, index, 0))
+                if (GenerationAddToItem(item, OpenComponents, ExtensionFilteredList, validEnchantments, componentCodes, connectionCodes, index, 0))
                 {
                     
                     index++;
@@ -651,9 +649,9 @@ public class ItemGeneration : NetworkBehaviour
             newItem.GetComponent<Rigidbody>().isKinematic = true;
             newItem.transform.LookAt(newItem.transform.position + Vector3.forward);
         }
-        var go = new OrderData(order, newItem.gameObject, newItem.GetComponent<Item>().Components.Count, order.customerName);
+        var orderData = new OrderData(order, newItem.gameObject, newItem.Components.Count, order.customerName);
 
-        customOrderCache.Add(go);
+        customOrderCache.Add(orderData);
     }
 
 

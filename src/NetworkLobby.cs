@@ -175,9 +175,9 @@ public class NetworkLobby : NetworkBehaviour
         return result;
     }
 
-    public void SetDifficulty(LevelDifficulties levelDifficulies)
+    public void SetDifficulty(LevelDifficulties levelDifficulties)
     {
-        levelDifficulty = levelDifficulies;
+        levelDifficulty = levelDifficulties;
 
         var numPlayers = GameNetworkManager.instance.RoomPlayers.Count;
 
@@ -185,15 +185,15 @@ public class NetworkLobby : NetworkBehaviour
         // data.
         if (numPlayers >= 3)
         {
-            levelData = levelDifficulies.PartyLevelData;
+            levelData = levelDifficulties.PartyLevelData;
         }
         else if (numPlayers >= 2)
         {
-            levelData = levelDifficulies.DuoLevelData;
+            levelData = levelDifficulties.DuoLevelData;
         }
         else
         {
-            levelData = levelDifficulies.SoloLevelData;
+            levelData = levelDifficulties.SoloLevelData;
         }
 
     }

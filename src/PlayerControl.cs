@@ -82,47 +82,47 @@ public class PlayerControl : NetworkBehaviour {
             return;
         }
 
-        if (UnityEngine.Input.GetKey(KeyCode.LeftShift)) {
-            if (UnityEngine.Input.GetKeyDown(KeyCode.E)) {
-                GetComponent<ItemGeneration>().SpawnRandomItemComponent(UnityEngine.Input.GetKey(KeyCode.LeftControl));
+        if (Input.GetKey(KeyCode.LeftShift)) {
+            if (Input.GetKeyDown(KeyCode.E)) {
+                GetComponent<ItemGeneration>().SpawnRandomItemComponent(Input.GetKey(KeyCode.LeftControl));
             }
 
-            if (UnityEngine.Input.GetKeyDown(KeyCode.R)) {
+            if (Input.GetKeyDown(KeyCode.R)) {
                 GetComponent<ItemGeneration>().SpawnLeatherMaterial("DeerLeather");
                 GetComponent<ItemGeneration>().SpawnIngotMaterial("Iron");
             }
 
-            if (UnityEngine.Input.GetKeyDown(KeyCode.T)) {
+            if (Input.GetKeyDown(KeyCode.T)) {
                 GetComponent<ItemGeneration>().SpawnOre("IronOre");
                 GetComponent<ItemGeneration>().SpawnOre("CopperOre");
                 GetComponent<ItemGeneration>().SpawnRawHide("RawDeerLeather");
             }
 
-            if (UnityEngine.Input.GetKeyDown(KeyCode.V)) {
+            if (Input.GetKeyDown(KeyCode.V)) {
                 if (sensedGameObject && sensedGameObject.GetComponentInParent<Item>() != null && HoldObject && HoldObject.GetComponentInParent<Item>() != null) {
                     GetComponent<ItemCrafting>().CompareItems(sensedGameObject.GetComponentInParent<Item>(), HoldObject.GetComponentInParent<Item>());
                 }
             }
 
-            if (UnityEngine.Input.GetKeyDown(KeyCode.G) && testOrder is CustomOrder) {
+            if (Input.GetKeyDown(KeyCode.G) && testOrder is CustomOrder) {
                 GetComponent<OrderManager>().SpawnOrder(testOrder);
             }
 
-            if (UnityEngine.Input.GetKeyDown(KeyCode.H)) {
+            if (Input.GetKeyDown(KeyCode.H)) {
                 FindObjectOfType<HUD>()?.SetHudVisible(!FindObjectOfType<HUD>().Visible);
             }
 
-            if (UnityEngine.Input.GetKeyDown(KeyCode.O) && isServer) {
+            if (Input.GetKeyDown(KeyCode.O) && isServer) {
                 Order order = GameManager.instance.levelData.GetNormalOrders()[UnityEngine.Random.Range(0, GameManager.instance.levelData.GetNormalOrders().Count)].order;
                 GetComponent<OrderManager>().SpawnOrder(order);
             }
 
 
-            if (UnityEngine.Input.GetKeyDown(KeyCode.L) && isServer) {
+            if (Input.GetKeyDown(KeyCode.L) && isServer) {
                 NetworkCommands.instance.InvokeLevelCompleted();
             }
 
-            if (UnityEngine.Input.GetKeyDown(KeyCode.K)) {
+            if (Input.GetKeyDown(KeyCode.K)) {
                 Die("Oh No...");
             }
         }
@@ -136,13 +136,13 @@ public class PlayerControl : NetworkBehaviour {
     }
 
     private void LateUpdate() {
-        if (this.deathTime > 0.0f) {
-            this.transform.position = Vector3.Lerp(transform.position, targetDeathCameraPos, 0.9f * Time.deltaTime);
+        if (deathTime > 0.0f) {
+            transform.position = Vector3.Lerp(transform.position, targetDeathCameraPos, 0.9f * Time.deltaTime);
 
-            this.deathTime -= Time.deltaTime;
+            deathTime -= Time.deltaTime;
 
-            if (this.deathTime <= Time.deltaTime * 2.0f) {
-                this.deathTime = 0.0f;
+            if (deathTime <= Time.deltaTime * 2.0f) {
+                deathTime = 0.0f;
                 Revive();
             }
         }
@@ -154,10 +154,10 @@ public class PlayerControl : NetworkBehaviour {
         }
 
         if (newScene.name != "Lobby") {
-            this.InitializeLevel();
+            InitializeLevel();
         }
         else {
-            this.DeinitializeLevel();
+            DeinitializeLevel();
         }
     }
 
@@ -194,7 +194,7 @@ public class PlayerControl : NetworkBehaviour {
         if (hitSomething) {
             if (sensedGameObject != null)
             {
-                if (raycastHit.collider.GetComponentInParent<IInteractable>() != sensedGameObject.GetComponentInParent<IInteractable>() || (sensedGameObject != raycastHit.collider.gameObject && (bool)sensedGameObject.GetComponentInParent<Item>()))
+                if (raycastHit.collider.GetComponentInParent<IInteractable>() != sensedGameObject.GetComponentInParent<IInteractable>() || (sensedGameObject != raycastHit.collider.gameObject && sensedGameObject.GetComponentInParent<Item>()))
                 {
                     InteractableOutline.Interactable.ClearHighlight(sensedGameObject);
                 }
@@ -206,7 +206,7 @@ public class PlayerControl : NetworkBehaviour {
                 InteractableOutline.Interactable.ShowHighlight(sensedGameObject);
             }
 
-            this.hit = raycastHit;
+            hit = raycastHit;
         }
         else {
             if (sensedGameObject != null) {
@@ -218,7 +218,7 @@ public class PlayerControl : NetworkBehaviour {
     }
 
     private void OnInteract(InputValue value) {
-        if (!ValidateControl() || this.deathTime > 0.0f) {
+        if (!ValidateControl() || deathTime > 0.0f) {
             return;
         }
 
@@ -245,7 +245,7 @@ public class PlayerControl : NetworkBehaviour {
     }
 
     public Tuple<bool, RaycastHit> RayCastFromCamera() {
-        bool hitSomething = Physics.SphereCast(Camera.main.ScreenPointToRay(UnityEngine.Input.mousePosition), 0.05f, out RaycastHit hit, 3f, LayerMask.GetMask("Interactable"));
+        bool hitSomething = Physics.SphereCast(Camera.main.ScreenPointToRay(Input.mousePosition), 0.05f, out RaycastHit hit, 3f, LayerMask.GetMask("Interactable"));
 
         if (hitSomething && Physics.Raycast(hit.point, Camera.main.transform.position - hit.point, 2f, LayerMask.GetMask("Default"), QueryTriggerInteraction.Ignore)) {
             hitSomething = false;
@@ -345,13 +345,13 @@ public class PlayerControl : NetworkBehaviour {
 
         if (modifier != 0.0f) {
             var dir = CalculateThrowDirection();
-            var force00 = throwCurve.Evaluate(Mathf.Clamp(Time.time - throwTime, 0.0f, throwCurve.keys[throwCurve.keys.Length - 1].time));
+            var curveForce = throwCurve.Evaluate(Mathf.Clamp(Time.time - throwTime, 0.0f, throwCurve.keys[throwCurve.keys.Length - 1].time));
 
-            if (force00 >= 0.35f && modifier != 0.0f) {
+            if (curveForce >= 0.35f && modifier != 0.0f) {
                 SaveData.instance.playerStats.UpdateStatistic(SaveData.instance.playerStats.Throws, 1f);
             }
 
-            force = ((dir * 10) + playerMovement._Camera.transform.up) * (force00 + 0) + playerMovement.controller.velocity / 2;
+            force = ((dir * 10) + playerMovement._Camera.transform.up) * curveForce + playerMovement.controller.velocity / 2;
         }
 
          HoldObject.GetComponent<NetworkMovable>().AddForce(force * modifier, ForceMode.Impulse);
@@ -368,7 +368,7 @@ public class PlayerControl : NetworkBehaviour {
     }
 
     public Vector3 CalculateThrowDirection() {
-        var didHit = Physics.Raycast(Camera.main.ScreenPointToRay(UnityEngine.Input.mousePosition), out RaycastHit hit, 30f, ~0, QueryTriggerInteraction.Ignore);
+        var didHit = Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, 30f, ~0, QueryTriggerInteraction.Ignore);
         Vector3 dir = Camera.main.transform.forward;
 
         if(didHit) {
@@ -402,7 +402,7 @@ public class PlayerControl : NetworkBehaviour {
             return;
         }
 
-        if (UnityEngine.Input.GetKey(KeyCode.LeftShift)) {
+        if (Input.GetKey(KeyCode.LeftShift)) {
             cursorInputForLook = false;
             return;
         }
@@ -419,7 +419,7 @@ public class PlayerControl : NetworkBehaviour {
     }
 
     private void LockCursor(bool locked, bool authoritive = false) {
-        if ((GetComponent<RoomPlayer>().InGame || authoritive) && !UnityEngine.Input.GetKey(KeyCode.LeftShift)) {
+        if ((GetComponent<RoomPlayer>().InGame || authoritive) && !Input.GetKey(KeyCode.LeftShift)) {
             Cursor.lockState = locked ? CursorLockMode.Locked : CursorLockMode.None;
         }
     }
@@ -505,7 +505,7 @@ public class PlayerControl : NetworkBehaviour {
         ThrowHoldObject(0f);
 
         targetDeathCameraPos = transform.position + -Camera.main.transform.forward - Camera.main.transform.up / 4;
-        this.deathTime = 5.0f;
+        deathTime = 5.0f;
 
         CmdDie(deathText, playerMovement.controller.velocity);
         NetworkCommands.instance.ShowNetworkPopup(GetComponent<RoomPlayer>().DisplayName + " Fainted!", 1);
@@ -532,7 +532,7 @@ public class PlayerControl : NetworkBehaviour {
             r.velocity = velocity * 0.75f;
         }
 
-        this.ragDoll = ragDollIdentity.gameObject;
+        ragDoll = ragDollIdentity.gameObject;
 
         transform.Find("Name Tag").gameObject.SetActive(false);
     }
@@ -547,8 +547,8 @@ public class PlayerControl : NetworkBehaviour {
     private void CmdRevive() {
         RpcRevive();
 
-        if (this.ragDoll) {
-            NetworkServer.Destroy(this.ragDoll);
+        if (ragDoll) {
+            NetworkServer.Destroy(ragDoll);
         }
     }
 
@@ -557,7 +557,7 @@ public class PlayerControl : NetworkBehaviour {
         GetComponent<CharacterController>().enabled = true;
         GetComponentInChildren<SkinnedMeshRenderer>().enabled = true;
 
-        this.ragDoll = null;
+        ragDoll = null;
 
         transform.Find("Name Tag").gameObject.SetActive(true);
 

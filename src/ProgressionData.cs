@@ -47,14 +47,14 @@ public class ProgressionData : IFileData
 
     public void UpdateLevelProgression(int levelNumber, int playerCount, int stars)
     {
-        bool noEntry = false;
+        bool hasEntry = false;
 
         foreach (LevelProgression lp in levelProgression)
         {
-            if(lp.levelNumber == levelNumber) noEntry = true;
+            if(lp.levelNumber == levelNumber) hasEntry = true;
         }
 
-        if (!noEntry)
+        if (!hasEntry)
         {
             LevelProgression newLevelProgression = new(levelNumber, 0, 0, 0);
             levelProgression = AddItemToArray(levelProgression, newLevelProgression);

@@ -12,7 +12,7 @@ public class ResourceBox : Workstation
     public OreType oreType;
     [ConditionalVariable("oreResource", false)]
     public HideType hideType;
-    private RawMaterialType Material;
+    private RawMaterialType materialType;
 
     private Transform lookAtTarget;
 
@@ -26,8 +26,8 @@ public class ResourceBox : Workstation
     }
     private void InitializeResourceBox()
     {
-        Material = oreResource ? (RawMaterialType)System.Enum.Parse(typeof(RawMaterialType), oreType.ToString()) : (RawMaterialType)System.Enum.Parse(typeof(RawMaterialType), hideType.ToString());
-        canvasTransform.GetComponentInChildren<TextMeshProUGUI>(true).text = Material.ToString();
+        materialType = oreResource ? (RawMaterialType)System.Enum.Parse(typeof(RawMaterialType), oreType.ToString()) : (RawMaterialType)System.Enum.Parse(typeof(RawMaterialType), hideType.ToString());
+        canvasTransform.GetComponentInChildren<TextMeshProUGUI>(true).text = materialType.ToString();
 
         if (isServer)
         {
@@ -77,11 +77,11 @@ public class ResourceBox : Workstation
 
         if (oreResource)
         {
-            generator.SpawnOre(Material.ToString());
+            generator.SpawnOre(materialType.ToString());
         }
         else
         {
-            generator.SpawnRawHide(Material.ToString());
+            generator.SpawnRawHide(materialType.ToString());
         }
 
         SaveData.instance.playerStats.UpdateStatistic(SaveData.instance.playerStats.RawMaterialsGathered, 1);

@@ -29,7 +29,7 @@ public class ConnectionSlot : MonoBehaviour
             ComponentTypes.Add(System.Enum.GetName(typeof(ComponentType), compType));
         }
         itemComponent = GetComponentInParent<ItemComponent>();
-        Open = connection == null ? true : false;
+        Open = connection == null;
     }
 
 

@@ -276,7 +276,6 @@ public class GameNetworkManager : NetworkManager
                 InGame = false;
                 for (int i = RoomPlayers.Count - 1; i >= 0; i--)
                 {
-                    var conn = RoomPlayers[i].connectionToClient;
                     RoomPlayers[i].NetworkInGame = false;
                     RoomPlayers[i].NetworkLoadedIn = false;
                 }
@@ -309,7 +308,7 @@ public class GameNetworkManager : NetworkManager
             {
                 for (int i = RoomPlayers.Count - 1; i >= 0; i--)
                 {
-                    RoomPlayers[i].GetComponent<RoomPlayer>().NetworkInGame = true;
+                    RoomPlayers[i].NetworkInGame = true;
                 }
             }
 

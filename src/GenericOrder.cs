@@ -23,7 +23,7 @@ public class GenericOrder : Order
 
     public GenericOrder CopyGenericOrder()
     {
-        GenericOrder copy = (GenericOrder)ScriptableObject.CreateInstance<GenericOrder>();
+        GenericOrder copy = CreateInstance<GenericOrder>();
         CopyBaseVariables(copy);
         copy.TargetRequirements = this.TargetRequirements;
         copy.TargetRequirementSize = this.TargetRequirementSize;
@@ -66,7 +66,7 @@ public class GenericRequirements
          [ConditionalVariable("EnchantmentSpecific", true)]
         public EnchantmentType enchantmentType;
 
-        public GenericRequirements.GenericRequirement CopyRequirement() {
+        public GenericRequirement CopyRequirement() {
             return new GenericRequirement()
             {
                 amount = amount,

@@ -73,7 +73,7 @@ public class ItemComponent : MonoBehaviour
             foreach(GameObject col in colliders)
             {
                 float scaleValue = Mathf.Clamp(GetComponentInParent<Rigidbody>().velocity.magnitude, 1, GetComponentInParent<Item>().Collided ? 1 : 3);
-                col.transform.localScale = new Vector3(originScale.x * scaleValue, originScale.y * ((2* scaleValue)/2), originScale.z * scaleValue);
+                col.transform.localScale = new Vector3(originScale.x * scaleValue, originScale.y * scaleValue, originScale.z * scaleValue);
             }
         }
     }

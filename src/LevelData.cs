@@ -56,7 +56,7 @@ public class LevelData : ScriptableObject
             });
 
             // interval between orders
-            float sectionInterval = LevelTime/(long)targetNormalOrders;
+            float sectionInterval = LevelTime / targetNormalOrders;
             // initial interval before orders are sent
             int time = (int)normalStartTime;
             foreach (NormalLevelOrder order in normalOrders)

@@ -38,7 +38,7 @@ public class Lift : TransportBehavior
         {
             if (!waiting)
             {
-                if (this.hasAuthority)
+                if (hasAuthority)
                 {
                     CmdSyncModel(model.transform.position); 
                 }
@@ -85,7 +85,7 @@ public class Lift : TransportBehavior
     [ClientRpc]
     public void RpcSyncModel(Vector3 position)
     {
-        this.model.transform.position = position;
+        model.transform.position = position;
     }
 
     #endregion Sync

@@ -100,7 +100,6 @@ public class NetworkMovable : NetworkBehaviour {
 	}
 
 	public void SetKinematic (bool enabled) {
-		Rigidbody rb = GetComponent<Rigidbody>();
 		CmdSetKinematic(enabled);
 	}
 
@@ -118,7 +117,6 @@ public class NetworkMovable : NetworkBehaviour {
 	//ForceMode force mode
 	public void AddForce(Vector3 force, ForceMode forcemode)
 	{
-		Rigidbody rb = GetComponent<Rigidbody>();			
 		CmdAddForce(force, forcemode);
 	}
     

@@ -129,8 +129,7 @@ public class OptionsMenu : MonoBehaviour
     public void SaveScreenModeData(OptionElement data)
     {
         string mode = (data as OptionDropdown).dropdown.options[(int)data.value].text;
-        FullScreenMode fsMode = FullScreenMode.ExclusiveFullScreen;
-        fsMode = ConvertScreenMode(mode);
+        FullScreenMode fsMode = ConvertScreenMode(mode);
         // Keeps the saved resolution and changes only the screen mode.
         Screen.SetResolution(SaveData.instance.playerPrefs.ResolutionX, SaveData.instance.playerPrefs.ResolutionY, fsMode);
         SaveData.instance.playerPrefs.ScreenMode = fsMode;

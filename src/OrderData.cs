@@ -24,18 +24,18 @@ public class OrderData
         this.customerName = customerName;
         if (order is GenericOrder)
         {
-            this.orderType = OrderType.Generic;
-            this.genericOrder = (GenericOrder)(object)order;
+            orderType = OrderType.Generic;
+            genericOrder = (GenericOrder)order;
         }
         else if (order is CustomOrder)
         {
-            this.orderType = OrderType.Custom;
-            this.customOrder = (CustomOrder)(object)order;
+            orderType = OrderType.Custom;
+            customOrder = (CustomOrder)order;
         }
         if (order)
         {
-            this.baseOrder = order;
-            this.keyOrder = order.KeyOrder;
+            baseOrder = order;
+            keyOrder = order.KeyOrder;
         }
     }
 }

@@ -105,12 +105,10 @@ public class OrderManager : NetworkBehaviour
     [Server]
     public GameObject SpawnOrderUI(GameObject itemGameObject, Vector3 position, OrderData orderData)
     {
-        var station = FindObjectOfType<OrderStation>();
         var paper = Instantiate(UISpawner.instance.OrderUIPrefab, position, Quaternion.identity);
         paper.transform.LookAt(paper.transform.position - Vector3.up * 2f);
         NetworkServer.Spawn(paper);
 
-        OrderPaper orderpaper = paper.GetComponent<OrderPaper>();
         CmdSetPaper(paper.GetComponent<NetworkIdentity>(), itemGameObject != null ? itemGameObject.GetComponent<NetworkIdentity>() : null, orderData, orderData.baseOrder.orderNumber);
 
         return paper;

@@ -51,9 +51,9 @@ public class OrderPaper : CraftingItem
                 renderTexture.name = "TempRenderTexture";
                 GetComponentInChildren<RawImage>().texture = renderTexture;
 
-                GameObject cam = Instantiate(cameraPrefab, this.transform);
+                GameObject cam = Instantiate(cameraPrefab, transform);
                 itemCamera = cam.GetComponent<Camera>();
-                this.itemCamera.targetTexture = renderTexture;
+                itemCamera.targetTexture = renderTexture;
 
                 if (target)
                 {
@@ -133,11 +133,11 @@ public class OrderPaper : CraftingItem
         orderText.text = "ORDER #" + Id.ToString();
         orderTypeText.text = orderData.customerName;
         KeyOrderIcon.SetActive(orderData.keyOrder);
-        InteractableOutline.Interactable.InitializeHighlight(this.gameObject);
+        InteractableOutline.Interactable.InitializeHighlight(gameObject);
     }
     public string AddSpaces(string line)
     {
-        string newLine = line[0].ToString() ?? "";
+        string newLine = line[0].ToString();
         for (int i = 1; i < line.Length; i++)
         {
            

@@ -17,10 +17,10 @@ public class OrderPin : MonoBehaviour
         Subsribed = true;
         OrderNumber.text = "Order #" + orderData.baseOrder.orderNumber;
         Name.text = customer.name;
-        Time.text = (customer.orderTimes.y + customer.orderTimes.z).ToString() ?? "";
+        Time.text = (customer.orderTimes.y + customer.orderTimes.z).ToString();
         Time.color = Color.white;
         KeyIcon.SetActive(orderData.keyOrder);
-        this.customerRef = customer;
+        customerRef = customer;
         customer.OnOrderTaken += TurnOnOrder;
     }
 
@@ -37,18 +37,18 @@ public class OrderPin : MonoBehaviour
         customer.OnOrderTaken -= TurnOnOrder;
         transform.Find("Model").gameObject.SetActive(false);
         customer.OnOrderCompleted -= UnsubsribeToOrder;
-        this.customerRef = null;
+        customerRef = null;
     }
 
     void Update()
     {
-        if (this.customerRef)
+        if (customerRef)
         {
             int timeleft = (int)(customerRef.orderTimes.y + customerRef.orderTimes.z);
-            Time.text = timeleft.ToString() ?? "";
+            Time.text = timeleft.ToString();
             if (timeleft <= 20)
             {
-                this.Time.color = new Color(0.96f, 0.4f, 0.4f, 1);
+                Time.color = new Color(0.96f, 0.4f, 0.4f, 1);
             }
         }
     }

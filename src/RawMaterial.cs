@@ -5,12 +5,11 @@ public class RawMaterial : Material
     public RawMaterialType materialType;
     public void SetMaterialType(string name)
     {
-        RawMaterialType enumVar = (RawMaterialType)System.Enum.Parse(typeof(RawMaterialType), name);
-        this.materialType = enumVar;
+        materialType = (RawMaterialType)System.Enum.Parse(typeof(RawMaterialType), name);
     }
 
     public void InitializeRawMaterial()
     {
-        InteractableOutline.Interactable.InitializeHighlight(this.gameObject);
+        InteractableOutline.Interactable.InitializeHighlight(gameObject);
     }
 }

@@ -15,17 +15,15 @@ public class RefinedMaterial : Material
     /// <param name="name">the refined material type to spawn in</param>
     public void SetMaterialType(string name)
     {
-        RefinedMaterialType enumVar = (RefinedMaterialType)System.Enum.Parse(typeof(RefinedMaterialType), name);
-        this.materialType = enumVar;
+        materialType = (RefinedMaterialType)System.Enum.Parse(typeof(RefinedMaterialType), name);
     }
 
     public void InitializeRefinedMaterial()
     {
-        InteractableOutline.Interactable.InitializeHighlight(this.gameObject);
+        InteractableOutline.Interactable.InitializeHighlight(gameObject);
     }
 
     void OnCollisionEnter(Collision collision)
     {
-        _ = collision.relativeVelocity.magnitude;
     }
 }

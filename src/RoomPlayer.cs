@@ -118,7 +118,7 @@ public class RoomPlayer : NetworkBehaviour
                         {
                             UpdateDisconnectPage("Waiting for " + identity.GetComponent<RoomPlayer>().DisplayName + " to reconnect... \n " + ((int)(30 - time)));
                             pauseGame = true;
-                            pauseIdentity = identity.GetComponent<NetworkIdentity>();
+                            pauseIdentity = identity;
                         }
                         else if (time > 30) //discconnected for to long
                         {
@@ -208,7 +208,7 @@ public class RoomPlayer : NetworkBehaviour
 
     void Start()
     {
-        InvokeRepeating(nameof(UpdateRoom), 0.0f, 0.0166666675f);
+        InvokeRepeating(nameof(UpdateRoom), 0.0f, 1f / 60);
     }
 
     void UpdateRoom()
@@ -236,7 +236,7 @@ public class RoomPlayer : NetworkBehaviour
     
     public void InitializeRoomClient()
     {
-        isLeader = this.isServer;
+        isLeader = isServer;
         UpdateDisplay();
         
         if (isLocalPlayer)

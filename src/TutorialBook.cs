@@ -41,9 +41,9 @@ public class TutorialBook : CraftingItem
 
         InteractableOutline.Interactable.InitializeHighlight(gameObject);
 
-        base.OnHold += PrepareToOpenBook;
+        OnHold += PrepareToOpenBook;
 
-        base.OnDropped += CloseBook;
+        OnDropped += CloseBook;
 
         base.Start();
 
@@ -202,8 +202,8 @@ public class TutorialBook : CraftingItem
     private void OnDestroy()
     {
         // Detaches from the hold and drop events subscribed in Start.
-        base.OnHold -= PrepareToOpenBook;
+        OnHold -= PrepareToOpenBook;
 
-        base.OnDropped -= CloseBook;
+        OnDropped -= CloseBook;
     }
 }

@@ -71,7 +71,7 @@ public class TanningRack : RefiningStation
 	{
 		ItemGeneration itemGeneration = caller.identity.GetComponent<ItemGeneration>();
 		itemGeneration.OnMaterialGenerated += CompleteRefining;
-		caller.identity.GetComponent<ItemGeneration>().SpawnLeatherMaterial(result.ToString());
+		itemGeneration.SpawnLeatherMaterial(result.ToString());
 	}
 
 	public void InitiateCrafting(RefinedMaterialType r)
